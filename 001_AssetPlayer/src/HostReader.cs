@@ -1,0 +1,184 @@
+using System;
+using System.Text;
+using System.Net.Sockets;
+using System.Net;
+using System.Threading;
+using System.IO;
+using System.Windows.Forms;
+namespace AssetPlayer
+{
+    /// <summary>
+    /// Listens on loopback for a single host connection and runs its line-based commands
+    /// ("UPDATEPOS|x|y|w|h", "QUERY", "QUIT") on a background thread.
+    /// </summary>
+    public class HostReader
+    {
+        public static HostReader Instance;
+        private Thread m_EventThread;
+
+        private byte[] m_Buffer = new byte[256];
+        private Socket m_ClientSocket;
+        private Socket m_ServerSocket = new Socket(AddressFamily.InterNetwork,
+                                                   SocketType.Stream,
+                                                   ProtocolType.Tcp);
+        public string ThreadStatus = "";
+        
+        public HostReader()
+        {
+            Instance = this;
+            // In extract mode there is no host, so no socket is bound and no thread is started.
+            if (!ParamsParser.Instance.ExtractMode)
+            {
+                Init();
+            }
+        }
+        public void Init()
+        {
+            try
+            {
+                m_ServerSocket.Bind(new IPEndPoint(IPAddress.Loopback, ParamsParser.Instance.Port));
+                // Demarrage du thread de reception
+                m_EventThread = new Thread(EventLoop);
+                // STA because the loop calls into the form through Invoke.
+                m_EventThread.SetApartmentState(ApartmentState.STA);
+                m_EventThread.Start();
+            }
+            catch (Exception ex)
+            {
+                // A bind failure is only reported in the info overlay; the player keeps running
+                // without a host link.
+                AssetPlayer.Instance.Infos = "Err: "+ex.Message;
+            }
+        }
+        public void Release()
+        {
+            try
+            {
+                ThreadStatus = "Release";
+                // m_EventThread is null when Init was skipped or failed; the catch absorbs that.
+                m_EventThread.Abort();
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+        public void EventLoop()
+        {
+            string l_Line;
+            try
+            {
+                // Backlog 0 and a single Accept: only the first client is ever served.
+                m_ServerSocket.Listen(0);
+                m_ClientSocket = m_ServerSocket.Accept();
+                // The first line is read before ThreadStatus becomes "Running", so Release during
+                // the wait for a client is not overwritten afterwards.
+                l_Line = ReadLine();
+                ThreadStatus = "Running";
+                while (true)
+                {
+                    if (l_Line.Trim() != "")
+                    {
+                        string[] l_Cmd = l_Line.Split('|');
+                        if (l_Cmd[0] == "UPDATEPOS")
+                        {
+                            try
+                            {
+                                // Malformed or short UPDATEPOS lines are dropped silently; the
+                                // loop keeps reading.
+                                MainFrame.Instance.UpdatePos(
+                                    Int32.Parse(l_Cmd[1]),
+                                    Int32.Parse(l_Cmd[2]),
+                                    Int32.Parse(l_Cmd[3]),
+                                    Int32.Parse(l_Cmd[4]));
+                            }
+                            catch (Exception ex)
+                            {
+                            }
+                        }
+                        else if (l_Cmd[0] == "QUIT")
+                        {
+                            ThreadStatus = "ExitApp";
+                            break;
+                        }
+                        else if (l_Cmd[0] == "QUERY")
+                        {
+                            string l_Message = "INFOS|";
+                            l_Message += AssetPlayer.Instance.m_Selector.m_AssetType.ToString() + "|";
+                            l_Message += AssetPlayer.Instance.m_Selector.GetExportableFormat();
+                            WriteLine(l_Message);
+                        }
+
+                    }
+                    // Release sets ThreadStatus to "Release", which ends the loop after the
+                    // current command.
+                    if (ThreadStatus != "Running")
+                        break;
+                    l_Line = ReadLine();
+                }
+
+            }
+            catch (Exception ex)
+            {
+                TextWriter tw = File.CreateText(Application.StartupPath + "\\aplayer.log");
+                tw.WriteLine("An error occured in the communication thread:\r\n" + ex.Message);
+                tw.Close();
+            }
+            try
+            {
+                m_ClientSocket.Close();
+                m_ServerSocket.Close();
+            }
+            catch (Exception ex)
+            {
+            }
+            // An embedded player exits whenever the link ends, not only on QUIT.
+            if (ThreadStatus == "ExitApp" ||  ParamsParser.Instance.IsEmbedded)
+            {
+                AssetPlayer.Instance.Exit();
+            }
+        }
+        private void WriteLine(string p_Line)
+        {
+            if (m_ClientSocket != null)
+            {
+                try
+                {
+                    byte[] l_Buffer = Encoding.UTF8.GetBytes(p_Line + "\r\n");
+                    m_ClientSocket.Send(l_Buffer, 0, l_Buffer.Length, SocketFlags.None);
+                }
+                catch (Exception ex)
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// One Receive is treated as one line; several lines arriving together, or one line split
+        /// across receives, are not separated.
+        /// </summary>
+        private string ReadLine()
+        {
+            string l_Line = "";
+            if (m_ClientSocket != null)
+            {
+                try
+                {
+                    int l_RecvLength = m_ClientSocket.Receive(m_Buffer);
+                    // A 256-byte receive makes this index out of range; the catch then returns an
+                    // empty line, which the loop skips.
+                    m_Buffer[l_RecvLength] = 0;
+                    m_Buffer[l_RecvLength+1] = 0;
+                    l_Line = Encoding.UTF8.GetString(m_Buffer).Trim();
+                    l_RecvLength = l_Line.IndexOf('\0');
+                    if(l_RecvLength >= 0)
+                        l_Line = l_Line.Substring(0, l_RecvLength).Trim();
+                }
+                catch (Exception ex)
+                {
+                    l_Line = "";
+                }
+            }
+            return l_Line;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SybeVan.Xna.TW3D
+{
+    /// <summary>
+    /// Empty placeholder type.
+    /// </summary>
+    class TWAtmosphere
+    {
+    }
+}
