@@ -164,6 +164,9 @@ namespace AssetPlayer
                 try
                 {
                     int l_RecvLength = m_ClientSocket.Receive(m_Buffer);
+                    // Nothing received: the host closed the link, which ends the loop.
+                    if (l_RecvLength == 0)
+                        ThreadStatus = "Closed";
                     // A 256-byte receive makes this index out of range; the catch then returns an
                     // empty line, which the loop skips.
                     m_Buffer[l_RecvLength] = 0;

@@ -141,6 +141,8 @@ namespace AssetPlayer
                 try
                 {
                     int length = this.m_ClientSocket.Receive(this.m_Buffer, this.m_Buffer.Length - 2, SocketFlags.None);
+                    if (length == 0)
+                        this.ThreadStatus = "Closed";
                     this.m_Buffer[length] = 0;
                     this.m_Buffer[length + 1] = 0;
                     line = Encoding.UTF8.GetString(this.m_Buffer);

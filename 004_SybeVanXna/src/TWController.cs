@@ -166,7 +166,7 @@ namespace SybeVan.Xna
             }
             else
             {
-                GamePadState state = GamePad.GetState(m_CType);
+                GamePadState state = GamePad.GetState((PlayerIndex)m_CType);
 
                 // When disconnected, every field keeps its last value rather than being cleared.
                 IsConnected = state.IsConnected;
@@ -273,7 +273,7 @@ namespace SybeVan.Xna
             // Rumble only goes to a connected pad; other controller types return here.
             if (!GetPadState(out s)) return;
             if (!s.IsConnected) return;
-            GamePad.SetVibration(m_CType, 0.5f, 0.5f);
+            GamePad.SetVibration((PlayerIndex)m_CType, 0.5f, 0.5f);
         }
 
         //
@@ -287,7 +287,7 @@ namespace SybeVan.Xna
                 case TWControllerType.Keyboard:
                 case TWControllerType.NoOne:break;
                 // Turns off rumble on any pad type, even if it is disconnected.
-                default: GamePad.SetVibration(m_CType, 0, 0); break;
+                default: GamePad.SetVibration((PlayerIndex)m_CType, 0, 0); break;
             }
         }
         

@@ -22,20 +22,24 @@ namespace SybeVan.Xna
       XmlSerializer valueSerializer = new XmlSerializer(typeof(TWVal));
 
       reader.ReadStartElement();
-      while (reader.NodeType != XmlNodeType.EndElement)
+      // WriteXml wraps the items in an inner twdictionary element, empty when there are none.
+      bool isEmpty = reader.IsEmptyElement;
+      reader.ReadStartElement("twdictionary");
+      // Skips whitespace so the loop test sees the next item or the closing tag.
+      reader.MoveToContent();
+      while (!isEmpty && reader.NodeType != XmlNodeType.EndElement)
       {
-        reader.ReadStartElement("item");
-        // The key is read after ReadStartElement has moved past the item, so it is taken from the
-        // reader's current node.
+        // The key is read while the reader is still on the item element.
         string key = reader.GetAttribute("key");
+        reader.ReadStartElement("item");
         TWVal value = (TWVal)valueSerializer.Deserialize(reader);
         reader.ReadEndElement();
         // Add throws on a duplicate key.
         this.Add(key, value);
-        reader.ReadEndElement();
-        // Skips whitespace so the loop test sees the next item or the closing tag.
         reader.MoveToContent();
       }
+      if (!isEmpty)
+        reader.ReadEndElement();
       reader.ReadEndElement();
     }
 

@@ -23,7 +23,7 @@ namespace SybeVan.Xna
       get
       {
         // Throws if m_Controller is null.
-        return m_Controller.m_CType;
+        return (PlayerIndex)m_Controller.m_CType;
       }
     }
 
@@ -42,6 +42,7 @@ namespace SybeVan.Xna
     public TWPlayer( TWControllerType p_Type )
     {
       m_Controller = new TWController( p_Type );
+      Players.Add( this );
       if( MainPlayer == null ) // FC
       {
         MainPlayer = this;

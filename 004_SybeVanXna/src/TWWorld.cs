@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 using SybeVan.Xna.TW3D.Cameras;
 using SybeVan.Xna.TW3D.Lights;
@@ -10,6 +9,7 @@ using SybeVan.Xna.Descriptors.TW3D;
 using System.Reflection;
 using Microsoft.Xna.Framework.Content;
 using SybeVan.Xna.TW3D.Particles;
+using TWLight = SybeVan.Xna.TW3D.Lights.TWLight;
 
 
 
@@ -108,6 +108,7 @@ namespace SybeVan.Xna
                 if (value)
                 {
                     PresentationParameters pp = GfxDevice.PresentationParameters;
+                    m_RenderTarget = new RenderTarget2D(GfxDevice, pp.BackBufferWidth, pp.BackBufferHeight, false, pp.BackBufferFormat, pp.DepthStencilFormat);
                 }
                 else
                 {

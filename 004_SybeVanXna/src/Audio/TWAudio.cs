@@ -128,6 +128,8 @@ namespace SybeVan.Xna.Audio
             {
                 m_AudioEngine.Update();
             }
+
+            m_Playlist.Update();
         }
     }
 }

@@ -14,6 +14,8 @@ namespace SybeVan.Xna.Audio
         int m_CurIndex = -1;
 
         TWMorphableFloat m_FadingVolume = new TWMorphableFloat();
+        bool m_Fading = false;
+        const int FadeSteps = 60;
 
         DateTime m_LastPlay = DateTime.Now;
         TimeSpan m_LastDuration = new TimeSpan(0);
@@ -161,16 +163,43 @@ namespace SybeVan.Xna.Audio
                 return PlaySong(m_CurIndex - 1);
         }
 
+        //
+        // Fade the player's volume out over FadeSteps updates, then stop it
+        //
         public void FadeOutStop()
         {
+            m_FadingVolume.SetRange(MediaPlayer.Volume, 0.0f, 0, FadeSteps);
+            m_FadingVolume.SetPosition(0);
+            m_Fading = true;
         }
 
+        //
+        // Start the new song silent and fade it in over FadeSteps updates
+        //
         public void FadeInStart()
         {
+            m_FadingVolume.SetRange(0.0f, 1.0f, 0, FadeSteps);
+            m_FadingVolume.SetPosition(0);
+            MediaPlayer.Volume = 0.0f;
+            m_Fading = true;
         }
 
+        //
+        // One fading step per call; a fade out ends by stopping the player
+        //
         public void Update()
         {
+            if (!m_Fading)
+                return;
+
+            m_FadingVolume.IncPosition();
+            MediaPlayer.Volume = m_FadingVolume.Value;
+            if (m_FadingVolume.Value == m_FadingVolume.StopValue)
+            {
+                m_Fading = false;
+                if (m_FadingVolume.StopValue == 0.0f)
+                    MediaPlayer.Stop();
+            }
         }
     }
 }

@@ -482,11 +482,24 @@ namespace SybeVan.Xna.ResourceMgr
             }
         }
 
+        /// <summary>
+        /// Waits while the loading thread runs and the group is not loaded; false for an unknown
+        /// group.
+        /// </summary>
         public bool WaitForCompleteLoad(string p_GroupId)
         {
-            bool loc_Result = false;
+            TWAssetsGroup loc_Group;
+            if (!m_AssetsGroups.TryGetValue(p_GroupId, out loc_Group))
+            {
+                return false;
+            }
 
-            return loc_Result;
+            while (!loc_Group.Loaded && m_LoadThread.IsAlive)
+            {
+                Thread.Sleep(10);
+            }
+
+            return loc_Group.Loaded;
         }
 
         /// <summary>

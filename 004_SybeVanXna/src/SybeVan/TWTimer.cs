@@ -79,9 +79,7 @@ namespace SybeVan
         //
         public void StartCountDown( long p_Seconds )
         {
-            // The TimeSpan(long) constructor takes ticks of 100 ns, so passing 5 gives 500 ns, not
-            // 5 seconds.
-            m_ElapsedTime = new TimeSpan(p_Seconds);
+            m_ElapsedTime = TimeSpan.FromSeconds(p_Seconds);
             m_Ref = DateTime.Now;
             m_State = TWTimerState.CountDown;
         }

@@ -199,6 +199,11 @@ namespace SybeVan.Xna.TW3D
         public static BoundingBox GetBoundingBoxFromModel(Model model)
         {
             BoundingBox bb = new BoundingBox(new Vector3(0,0,0),new Vector3(0,0,0));
+            for (int i = 0; i < model.Meshes.Count; i++)
+            {
+                BoundingBox meshBox = BoundingBox.CreateFromSphere(model.Meshes[i].BoundingSphere);
+                bb = (i == 0) ? meshBox : BoundingBox.CreateMerged(bb, meshBox);
+            }
 
             return bb;
         }

@@ -4,9 +4,9 @@ using Microsoft.Xna.Framework.Graphics;
 namespace SybeVan.Xna.TW3D
 {
     /// <summary>
-    /// Placeholder with no behaviour beyond TW3DObject.
+    /// Placeholder with no behaviour beyond TWRenderableObject.
     /// </summary>
-    public class TWParticleEmitter : TW3DObject
+    public class TWParticleEmitter : TWRenderableObject
     {
     }
 }

@@ -44,12 +44,11 @@ namespace SybeVan.Xna.ui
         else
         { 
           p = TWController.WhoPressedStartButton();
-        }
 
-        // After A has fired, p still holds that player, so OnCommand runs a second time.
-        if( p != TWControllerType.NoOne)
-        {
-          OnCommand( p );
+          if( p != TWControllerType.NoOne)
+          {
+            OnCommand( p );
+          }
         }
       }
 

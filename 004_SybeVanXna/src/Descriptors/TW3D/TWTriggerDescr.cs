@@ -1,4 +1,3 @@
-using SybeVan.Xna.TW3D.Descriptors.Physics;
 
 namespace SybeVan.Xna.Descriptors.TW3D
 {

@@ -82,6 +82,9 @@ namespace SybeVan.Xna.TW3D.Particles
             // 10000 slots hold at most 9999 live particles.
             particles = new ParticleVertex[m_Settings.MaxParticles];
 
+            vertexDeclaration = new VertexDeclaration(ParticleVertex.SizeInBytes, ParticleVertex.VertexElements);
+            vertexBuffer = new DynamicVertexBuffer(TWObject.GfxDevice, vertexDeclaration, m_Settings.MaxParticles, BufferUsage.WriteOnly);
+
 			LoadParticleEffect();
 
 			return true;
@@ -245,6 +248,8 @@ namespace SybeVan.Xna.TW3D.Particles
 		{
             GraphicsDevice device = TWObject.GfxDevice;
 
+            effectViewportHeightParameter.SetValue(device.Viewport.Height);
+            effectTimeParameter.SetValue(currentTime);
 
             // Recreate the vertex buffer if it has been lost
 			if (vertexBuffer.IsContentLost)
