@@ -25,6 +25,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Texture p_Value) { m_Value = p_Value; }
 
         public bool GetValueBoolean() { return (bool)m_Value; }
+        public int GetValueInt32() { return (int)m_Value; }
         public float GetValueSingle() { return (float)m_Value; }
         public Vector2 GetValueVector2() { return (Vector2)m_Value; }
         public Vector3 GetValueVector3() { return (Vector3)m_Value; }
