@@ -36,23 +36,32 @@ namespace SybeVan.Tests
             }
         }
 
-        /// <summary>One level of colour pixels, RGBA given as 0xRRGGBBAA.</summary>
-        private static void Pixels(BinaryWriter p_W, int p_Version, int p_Count, uint p_Rgba)
+        /// <summary>One level of colour pixels, each RGBA given as 0xRRGGBBAA.</summary>
+        private static void Pixels(BinaryWriter p_W, int p_Version, uint[] p_Rgba)
         {
-            byte r = (byte)(p_Rgba >> 24), g = (byte)(p_Rgba >> 16), b = (byte)(p_Rgba >> 8), a = (byte)p_Rgba;
-            p_W.Write(p_Count * 4);
-            for (int i = 0; i < p_Count; i++)
+            p_W.Write(p_Rgba.Length * 4);
+            foreach (uint l_Pixel in p_Rgba)
+            {
+                byte r = (byte)(l_Pixel >> 24), g = (byte)(l_Pixel >> 16), b = (byte)(l_Pixel >> 8), a = (byte)l_Pixel;
                 p_W.Write(p_Version == 4 ? new[] { b, g, r, a } : new[] { r, g, b, a });
+            }
         }
 
-        private static void TextureBody(BinaryWriter p_W, int p_Version, int p_Width, int p_Height, uint p_Rgba)
+        private static uint[] Fill(int p_Count, uint p_Rgba) { uint[] l_All = new uint[p_Count]; for (int i = 0; i < p_Count; i++) l_All[i] = p_Rgba; return l_All; }
+
+        private static void TextureBody(BinaryWriter p_W, int p_Version, int p_Width, int p_Height, uint[] p_Rgba)
         {
             p_W.Write(p_Version == 4 ? 1 : 0);
             p_W.Write(p_Width); p_W.Write(p_Height); p_W.Write(1);
-            Pixels(p_W, p_Version, p_Width * p_Height, p_Rgba);
+            Pixels(p_W, p_Version, p_Rgba);
         }
 
         public static void Texture(string p_Path, int p_Version, int p_Width, int p_Height, uint p_Rgba, byte p_Flags = 0)
+        {
+            Texture(p_Path, p_Version, p_Width, p_Height, Fill(p_Width * p_Height, p_Rgba), p_Flags);
+        }
+
+        public static void Texture(string p_Path, int p_Version, int p_Width, int p_Height, uint[] p_Rgba, byte p_Flags = 0)
         {
             Write(p_Path, p_Version, p_Flags, new[] { "Texture2DReader" }, 0, w => { Write7Bit(w, 1); TextureBody(w, p_Version, p_Width, p_Height, p_Rgba); });
         }
@@ -64,7 +73,7 @@ namespace SybeVan.Tests
                 Write7Bit(w, 1);
                 w.Write(p_Version == 4 ? 1 : 0); w.Write(p_Size); w.Write(1);
                 foreach (uint l_Face in p_Faces)
-                    Pixels(w, p_Version, p_Size * p_Size, l_Face);
+                    Pixels(w, p_Version, Fill(p_Size * p_Size, l_Face));
             });
         }
 
@@ -75,7 +84,7 @@ namespace SybeVan.Tests
             Write(p_Path, p_Version, 0, l_Readers, 0, w =>
             {
                 Write7Bit(w, 1);
-                Write7Bit(w, 2); TextureBody(w, p_Version, 8, 8, 0);
+                Write7Bit(w, 2); TextureBody(w, p_Version, 8, 8, Fill(64, 0));
                 for (int l_List = 0; l_List < 2; l_List++)
                 {
                     Write7Bit(w, 3); w.Write(p_Chars.Length);

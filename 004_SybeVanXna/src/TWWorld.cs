@@ -155,6 +155,8 @@ namespace SybeVan.Xna
                 m_ActiveCam = p_Object.m_ActiveCam;
             }
             m_SubWorlds.Add(p_Object);
+            // The parent world is what keeps a sub-world from clearing the screen.
+            p_Object.m_World = this;
         }
 
         public virtual void Remove(TWRenderableObject p_Object)

@@ -375,8 +375,6 @@ namespace Microsoft.Xna.Framework.Graphics
             if (m_G != null)
                 throw new InvalidOperationException("End must be called before Begin can be called again.");
             m_G = System.Drawing.Graphics.FromImage(GraphicsDevice.CurrentTarget.Bitmap);
-            m_G.InterpolationMode = InterpolationMode.NearestNeighbor;
-            m_G.PixelOffsetMode = PixelOffsetMode.Half;
         }
 
         public void Begin(SpriteSortMode p_Mode, BlendState p_Blend) { Begin(); }
@@ -414,14 +412,27 @@ namespace Microsoft.Xna.Framework.Graphics
             if (p_Dest.Width == 0 || p_Dest.Height == 0)
                 return;
             Rectangle l_Src = p_Source ?? p_Texture.Bounds;
-            using (ImageAttributes l_Attr = new ImageAttributes())
+            // Scaled by hand, nearest pixel first, then tinted, as libgdiplus blends when it scales.
+            Texture2D l_Target = GraphicsDevice.CurrentTarget;
+            int l_Left = Math.Max(0, p_Dest.X), l_Top = Math.Max(0, p_Dest.Y);
+            int l_Right = Math.Min(l_Target.Width, p_Dest.Right), l_Bottom = Math.Min(l_Target.Height, p_Dest.Bottom);
+            if (l_Right <= l_Left || l_Bottom <= l_Top)
+                return;
+            Color[] l_In = Texture.ReadPixels(p_Texture.Bitmap);
+            Color[] l_Out = new Color[(l_Right - l_Left) * (l_Bottom - l_Top)];
+            for (int y = l_Top; y < l_Bottom; y++)
             {
-                Vector4 t = p_Tint.ToVector4();
-                l_Attr.SetColorMatrix(new ColorMatrix(new float[][] {
-                    new float[] { t.X, 0, 0, 0, 0 }, new float[] { 0, t.Y, 0, 0, 0 }, new float[] { 0, 0, t.Z, 0, 0 },
-                    new float[] { 0, 0, 0, t.W, 0 }, new float[] { 0, 0, 0, 0, 1 } }));
-                l_G.DrawImage(p_Texture.Bitmap, new System.Drawing.Rectangle(p_Dest.X, p_Dest.Y, p_Dest.Width, p_Dest.Height),
-                    l_Src.X, l_Src.Y, l_Src.Width, l_Src.Height, GraphicsUnit.Pixel, l_Attr);
+                int l_SrcY = l_Src.Y + (int)((long)(y - p_Dest.Y) * l_Src.Height / p_Dest.Height);
+                for (int x = l_Left; x < l_Right; x++)
+                {
+                    Color c = l_In[l_SrcY * p_Texture.Width + l_Src.X + (int)((long)(x - p_Dest.X) * l_Src.Width / p_Dest.Width)];
+                    l_Out[(y - l_Top) * (l_Right - l_Left) + x - l_Left] = new Color(c.R * p_Tint.R / 255, c.G * p_Tint.G / 255, c.B * p_Tint.B / 255, c.A * p_Tint.A / 255);
+                }
+            }
+            using (Bitmap l_Scaled = Texture.NewBitmap(l_Right - l_Left, l_Bottom - l_Top))
+            {
+                Texture.WritePixels(l_Scaled, l_Out, 0);
+                l_G.DrawImageUnscaled(l_Scaled, l_Left, l_Top);
             }
         }
 
