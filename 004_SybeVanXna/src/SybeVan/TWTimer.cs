@@ -101,6 +101,8 @@ namespace SybeVan
         {
             // Pausing twice would save Paused as the previous state, and Resume would then fall
             // back to Running.
+            // The time run so far is taken in before the timer stops counting.
+            Update();
             m_PrevState = m_State;
             m_State = TWTimerState.Paused;
         }
