@@ -47,6 +47,12 @@ namespace SybeVan.Tests
                     Assert.True(IsColor(l_Shot, 432, 316, Color.Black));
                     Assert.True(HasText(l_Shot, 20));
                 }
+                PlayerProcess.PressKey("i");
+                using (Bitmap l_Shot = PlayerProcess.Screen())
+                {
+                    Assert.False(HasText(l_Shot, 20));
+                    Assert.True(IsColor(l_Shot, 368, 284, Color.Red));
+                }
             }
         }
 

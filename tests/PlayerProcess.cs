@@ -76,6 +76,17 @@ namespace SybeVan.Tests
             return l_Shot;
         }
 
+        /// <summary>Holds a key down in the player's window for a few frames (xdotool).</summary>
+        public static void PressKey(string p_Key)
+        {
+            foreach (string l_Action in new[] { "keydown", "keyup" })
+            {
+                using (Process l_Tool = Process.Start(new ProcessStartInfo("xdotool", l_Action + " " + p_Key) { UseShellExecute = false }))
+                    l_Tool.WaitForExit();
+                Thread.Sleep(80);
+            }
+        }
+
         public static string TempDir()
         {
             string l_Dir = Path.Combine(Path.GetTempPath(), "sybevan-tests", Guid.NewGuid().ToString("N"));

@@ -11,7 +11,6 @@ namespace Microsoft.Xna.Framework.Audio
     public class SoundEffect : IDisposable
     {
         public TimeSpan Duration { get; private set; }
-        public string Name { get; set; }
         internal SoundEffect(TimeSpan p_Duration) { Duration = p_Duration; }
 
         public bool Play() { CreateInstance().Play(); return true; }
@@ -27,15 +26,13 @@ namespace Microsoft.Xna.Framework.Audio
 
         internal SoundEffectInstance(SoundEffect p_Effect) { m_Effect = p_Effect; }
 
-        public float Volume { get; set; }
-        public bool IsLooped { get; set; }
 
-        /// <summary>Playing until the sound's duration has passed, unless looped.</summary>
+        /// <summary>Playing until the sound's duration has passed.</summary>
         public SoundState State
         {
             get
             {
-                if (m_State == SoundState.Playing && !IsLooped && DateTime.Now - m_Started >= m_Effect.Duration)
+                if (m_State == SoundState.Playing && DateTime.Now - m_Started >= m_Effect.Duration)
                     m_State = SoundState.Stopped;
                 return m_State;
             }
@@ -49,13 +46,12 @@ namespace Microsoft.Xna.Framework.Audio
 
     public class AudioEngine : IDisposable
     {
-        public int Updates { get; private set; }
         public AudioEngine(string p_SettingsFile)
         {
             if (!File.Exists(p_SettingsFile))
                 throw new FileNotFoundException("Could not find the XACT settings file.", p_SettingsFile);
         }
-        public void Update() { Updates++; }
+        public void Update() { }
         public void Dispose() { }
     }
 
@@ -86,11 +82,8 @@ namespace Microsoft.Xna.Framework.Audio
         public bool IsPlaying { get; private set; }
         internal Cue(string p_Name) { Name = p_Name; }
         public void Play() { IsPlaying = true; }
-        public void Stop(AudioStopOptions p_Options) { IsPlaying = false; }
         public void Dispose() { }
     }
-
-    public enum AudioStopOptions { AsAuthored, Immediate }
 }
 
 namespace Microsoft.Xna.Framework.Media
@@ -111,7 +104,6 @@ namespace Microsoft.Xna.Framework.Media
 
         public static MediaState State { get; private set; }
         public static Song Song { get; private set; }
-        public static bool IsRepeating { get; set; }
 
         public static float Volume
         {
@@ -126,8 +118,6 @@ namespace Microsoft.Xna.Framework.Media
         }
 
         public static void Stop() { State = MediaState.Stopped; }
-        public static void Pause() { if (State == MediaState.Playing) State = MediaState.Paused; }
-        public static void Resume() { if (State == MediaState.Paused) State = MediaState.Playing; }
     }
 }
 

@@ -24,12 +24,9 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Matrix[] p_Value) { m_Value = p_Value; }
         public void SetValue(Texture p_Value) { m_Value = p_Value; }
 
-        public bool GetValueBoolean() { return (bool)m_Value; }
         public int GetValueInt32() { return (int)m_Value; }
         public float GetValueSingle() { return (float)m_Value; }
-        public Vector2 GetValueVector2() { return (Vector2)m_Value; }
         public Vector3 GetValueVector3() { return (Vector3)m_Value; }
-        public Vector4 GetValueVector4() { return (Vector4)m_Value; }
         public Matrix GetValueMatrix() { return (Matrix)m_Value; }
         public Texture2D GetValueTexture2D() { return (Texture2D)m_Value; }
         public TextureCube GetValueTextureCube() { return (TextureCube)m_Value; }
@@ -58,10 +55,8 @@ namespace Microsoft.Xna.Framework.Graphics
     public class EffectPass
     {
         public string Name { get; private set; }
-        /// <summary>How many times the pass was applied.</summary>
-        public int Applied { get; private set; }
         internal EffectPass(string p_Name) { Name = p_Name; }
-        public void Apply() { Applied++; }
+        public void Apply() { }
     }
 
     public class EffectTechnique

@@ -26,11 +26,6 @@ namespace Microsoft.Xna.Framework
         internal GameWindow(Form p_Form) { m_Form = p_Form; }
 
         public IntPtr Handle { get { return m_Form.Handle; } }
-        public string Title { get { return m_Form.Text; } set { m_Form.Text = value; } }
-        public Rectangle ClientBounds
-        {
-            get { return new Rectangle(m_Form.Left, m_Form.Top, m_Form.ClientSize.Width, m_Form.ClientSize.Height); }
-        }
 
         public bool AllowUserResizing
         {
@@ -48,7 +43,6 @@ namespace Microsoft.Xna.Framework
         private Game m_Game;
         public int PreferredBackBufferWidth = 800;
         public int PreferredBackBufferHeight = 600;
-        public bool IsFullScreen { get; set; }
         public GraphicsDevice GraphicsDevice { get; private set; }
 
         public GraphicsDeviceManager(Game p_Game)
@@ -88,8 +82,6 @@ namespace Microsoft.Xna.Framework
         public GameServiceContainer Services { get; private set; }
         public ContentManager Content { get; set; }
         public GameWindow Window { get; private set; }
-        public bool IsMouseVisible { get; set; }
-        public bool IsActive { get { return true; } }
 
         public GraphicsDevice GraphicsDevice
         {

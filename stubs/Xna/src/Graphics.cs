@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
@@ -34,19 +33,11 @@ namespace Microsoft.Xna.Framework.Graphics
     public class DepthStencilState
     {
         public static readonly DepthStencilState Default = new DepthStencilState();
-        public static readonly DepthStencilState None = new DepthStencilState();
     }
 
     public class RasterizerState
     {
         public static readonly RasterizerState CullCounterClockwise = new RasterizerState();
-        public static readonly RasterizerState CullNone = new RasterizerState();
-    }
-
-    public class BlendState
-    {
-        public static readonly BlendState AlphaBlend = new BlendState();
-        public static readonly BlendState Opaque = new BlendState();
     }
 
     public class GraphicsAdapter
@@ -69,7 +60,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public float MinDepth, MaxDepth;
         public Viewport(int p_X, int p_Y, int p_Width, int p_Height) { X = p_X; Y = p_Y; Width = p_Width; Height = p_Height; MinDepth = 0; MaxDepth = 1; }
         public float AspectRatio { get { return Height == 0 ? 0 : (float)Width / Height; } }
-        public Rectangle Bounds { get { return new Rectangle(X, Y, Width, Height); } }
 
         /// <summary>Projects a world position to screen pixels (Z is the depth, 0..1 in front of the camera).</summary>
         public Vector3 Project(Vector3 p_Source, Matrix p_Projection, Matrix p_View, Matrix p_World)
@@ -92,7 +82,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public GraphicsProfile GraphicsProfile { get { return GraphicsProfile.Reach; } }
         public DepthStencilState DepthStencilState { get; set; }
         public RasterizerState RasterizerState { get; set; }
-        public BlendState BlendState { get; set; }
         public IndexBuffer Indices { get; set; }
         public VertexBuffer VertexBuffer { get; private set; }
         /// <summary>Primitives handed to the draw calls since the device was made; nothing is rasterised.</summary>
@@ -103,7 +92,6 @@ namespace Microsoft.Xna.Framework.Graphics
             PresentationParameters = p_Params;
             DepthStencilState = DepthStencilState.Default;
             RasterizerState = RasterizerState.CullCounterClockwise;
-            BlendState = BlendState.AlphaBlend;
             Reset();
         }
 
@@ -157,11 +145,6 @@ namespace Microsoft.Xna.Framework.Graphics
             PrimitivesDrawn += p_PrimitiveCount;
         }
 
-        public void DrawUserPrimitives<T>(PrimitiveType p_Type, T[] p_Vertices, int p_VertexOffset, int p_PrimitiveCount) where T : struct
-        {
-            PrimitivesDrawn += p_PrimitiveCount;
-        }
-
         public void Dispose() { }
     }
 
@@ -176,16 +159,12 @@ namespace Microsoft.Xna.Framework.Graphics
     public abstract class GraphicsResource : IDisposable
     {
         public GraphicsDevice GraphicsDevice { get; internal set; }
-        public string Name { get; set; }
-        public object Tag { get; set; }
-        public bool IsDisposed { get; private set; }
-        public virtual void Dispose() { IsDisposed = true; }
+        public virtual void Dispose() { }
     }
 
     public abstract class Texture : GraphicsResource
     {
         public SurfaceFormat Format { get; protected set; }
-        public int LevelCount { get { return 1; } }
 
         internal static Bitmap NewBitmap(int p_Width, int p_Height)
         {
@@ -377,8 +356,6 @@ namespace Microsoft.Xna.Framework.Graphics
             m_G = System.Drawing.Graphics.FromImage(GraphicsDevice.CurrentTarget.Bitmap);
         }
 
-        public void Begin(SpriteSortMode p_Mode, BlendState p_Blend) { Begin(); }
-
         public void End()
         {
             if (m_G == null)
@@ -454,8 +431,6 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public enum SpriteSortMode { Deferred, Immediate, Texture, BackToFront, FrontToBack }
-
     public struct VertexElement
     {
         public int Offset;
@@ -480,8 +455,6 @@ namespace Microsoft.Xna.Framework.Graphics
             VertexStride = p_Stride;
             m_Elements = (VertexElement[])p_Elements.Clone();
         }
-
-        public VertexElement[] GetVertexElements() { return (VertexElement[])m_Elements.Clone(); }
 
         private static int Stride(VertexElement[] p_Elements)
         {
@@ -550,10 +523,6 @@ namespace Microsoft.Xna.Framework.Graphics
             Array.Copy(p_Data, p_StartIndex, Storage<T>(), l_First, p_ElementCount);
         }
 
-        public void GetData<T>(T[] p_Data) where T : struct
-        {
-            Array.Copy(Storage<T>(), p_Data, Math.Min(p_Data.Length, VertexCount));
-        }
     }
 
     public class DynamicVertexBuffer : VertexBuffer
@@ -589,10 +558,5 @@ namespace Microsoft.Xna.Framework.Graphics
             m_Data = (T[])p_Data.Clone();
         }
 
-        public void GetData<T>(T[] p_Data) where T : struct
-        {
-            if (m_Data != null)
-                Array.Copy(m_Data, p_Data, Math.Min(m_Data.Length, p_Data.Length));
-        }
     }
 }

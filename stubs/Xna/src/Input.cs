@@ -27,7 +27,6 @@ namespace Microsoft.Xna.Framework.Input
         private Keys[] m_Down;
         public KeyboardState(params Keys[] p_Keys) { m_Down = (Keys[])p_Keys.Clone(); }
         public bool IsKeyDown(Keys p_Key) { return m_Down != null && Array.IndexOf(m_Down, p_Key) >= 0; }
-        public bool IsKeyUp(Keys p_Key) { return !IsKeyDown(p_Key); }
         public Keys[] GetPressedKeys() { return m_Down == null ? new Keys[0] : (Keys[])m_Down.Clone(); }
     }
 

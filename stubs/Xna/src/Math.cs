@@ -8,16 +8,12 @@ namespace Microsoft.Xna.Framework
 
     public static class MathHelper
     {
-        public const float Pi = (float)Math.PI;
         public const float TwoPi = (float)(Math.PI * 2);
         public const float PiOver2 = (float)(Math.PI / 2);
         public const float PiOver4 = (float)(Math.PI / 4);
         public static float ToRadians(float p_Degrees) { return (float)(p_Degrees * Math.PI / 180.0); }
-        public static float ToDegrees(float p_Radians) { return (float)(p_Radians * 180.0 / Math.PI); }
         public static float Clamp(float p_Value, float p_Min, float p_Max) { return p_Value < p_Min ? p_Min : (p_Value > p_Max ? p_Max : p_Value); }
         public static float Lerp(float p_A, float p_B, float p_Amount) { return p_A + (p_B - p_A) * p_Amount; }
-        public static float Max(float p_A, float p_B) { return Math.Max(p_A, p_B); }
-        public static float Min(float p_A, float p_B) { return Math.Min(p_A, p_B); }
     }
 
     [Serializable]
@@ -58,9 +54,7 @@ namespace Microsoft.Xna.Framework
         public static Vector3 UnitY { get { return new Vector3(0, 1, 0); } }
         public static Vector3 UnitZ { get { return new Vector3(0, 0, 1); } }
         public static Vector3 Up { get { return UnitY; } }
-        public static Vector3 Forward { get { return new Vector3(0, 0, -1); } }
         public float Length() { return (float)Math.Sqrt(X * X + Y * Y + Z * Z); }
-        public float LengthSquared() { return X * X + Y * Y + Z * Z; }
         public void Normalize() { float l = Length(); X /= l; Y /= l; Z /= l; }
         public static Vector3 Normalize(Vector3 p_V) { p_V.Normalize(); return p_V; }
         public static float Dot(Vector3 a, Vector3 b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z; }
@@ -157,11 +151,6 @@ namespace Microsoft.Xna.Framework
                               0, 0, 0, 1);
         }
 
-        public static Matrix CreateFromYawPitchRoll(float p_Yaw, float p_Pitch, float p_Roll)
-        {
-            return CreateFromQuaternion(Quaternion.CreateFromAxisAngle(Vector3.UnitZ, p_Roll) * Quaternion.CreateFromAxisAngle(Vector3.UnitX, p_Pitch) * Quaternion.CreateFromAxisAngle(Vector3.UnitY, p_Yaw));
-        }
-
         public static Matrix CreateLookAt(Vector3 p_Camera, Vector3 p_Target, Vector3 p_Up)
         {
             Vector3 z = Vector3.Normalize(p_Camera - p_Target);
@@ -177,11 +166,6 @@ namespace Microsoft.Xna.Framework
                 throw new ArgumentOutOfRangeException("p_Fov");
             float ys = 1.0f / (float)Math.Tan(p_Fov * 0.5), xs = ys / p_Aspect;
             return new Matrix(xs, 0, 0, 0, 0, ys, 0, 0, 0, 0, p_Far / (p_Near - p_Far), -1, 0, 0, p_Near * p_Far / (p_Near - p_Far), 0);
-        }
-
-        public static Matrix CreateOrthographicOffCenter(float l, float r, float b, float t, float n, float f)
-        {
-            return new Matrix(2 / (r - l), 0, 0, 0, 0, 2 / (t - b), 0, 0, 0, 0, 1 / (n - f), 0, (l + r) / (l - r), (t + b) / (b - t), n / (n - f), 1);
         }
 
         public static Matrix operator *(Matrix a, Matrix b)
@@ -210,7 +194,6 @@ namespace Microsoft.Xna.Framework
     {
         public int X, Y;
         public Point(int p_X, int p_Y) { X = p_X; Y = p_Y; }
-        public static Point Zero { get { return new Point(); } }
     }
 
     [Serializable]
@@ -225,7 +208,6 @@ namespace Microsoft.Xna.Framework
         public int Bottom { get { return Y + Height; } }
         public Point Location { get { return new Point(X, Y); } set { X = value.X; Y = value.Y; } }
         public Point Center { get { return new Point(X + Width / 2, Y + Height / 2); } }
-        public bool IsEmpty { get { return X == 0 && Y == 0 && Width == 0 && Height == 0; } }
         public void Offset(Point p_Amount) { X += p_Amount.X; Y += p_Amount.Y; }
         public void Offset(int p_X, int p_Y) { X += p_X; Y += p_Y; }
         public bool Contains(int p_X, int p_Y) { return p_X >= X && p_X < Right && p_Y >= Y && p_Y < Bottom; }
@@ -275,14 +257,12 @@ namespace Microsoft.Xna.Framework
         public override int GetHashCode() { return (int)m_Packed; }
         public override string ToString() { return "{R:" + R + " G:" + G + " B:" + B + " A:" + A + "}"; }
 
-        public static Color Transparent { get { return new Color(0, 0, 0, 0); } }
         public static Color Black { get { return new Color(0, 0, 0); } }
         public static Color White { get { return new Color(255, 255, 255); } }
         public static Color Red { get { return new Color(255, 0, 0); } }
         public static Color Green { get { return new Color(0, 128, 0); } }
         public static Color Blue { get { return new Color(0, 0, 255); } }
         public static Color Gray { get { return new Color(128, 128, 128); } }
-        public static Color Yellow { get { return new Color(255, 255, 0); } }
         public static Color LightBlue { get { return new Color(173, 216, 230); } }
         public static Color CornflowerBlue { get { return new Color(100, 149, 237); } }
     }
