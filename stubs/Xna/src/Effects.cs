@@ -32,24 +32,28 @@ namespace Microsoft.Xna.Framework.Graphics
         public TextureCube GetValueTextureCube() { return (TextureCube)m_Value; }
     }
 
-    public class EffectParameterCollection : IEnumerable<EffectParameter>
+    /// <summary>Gives the entry of each name asked, made on first use.</summary>
+    public abstract class EffectNamedCollection<T>
     {
-        private Dictionary<string, EffectParameter> m_Items = new Dictionary<string, EffectParameter>();
+        private Dictionary<string, T> m_Items = new Dictionary<string, T>();
+        private Func<string, T> m_Make;
+        internal EffectNamedCollection(Func<string, T> p_Make) { m_Make = p_Make; }
 
-        public EffectParameter this[string p_Name]
+        public T this[string p_Name]
         {
             get
             {
-                EffectParameter l_Param;
-                if (!m_Items.TryGetValue(p_Name, out l_Param))
-                    m_Items[p_Name] = l_Param = new EffectParameter(p_Name);
-                return l_Param;
+                T l_Item;
+                if (!m_Items.TryGetValue(p_Name, out l_Item))
+                    m_Items[p_Name] = l_Item = m_Make(p_Name);
+                return l_Item;
             }
         }
+    }
 
-        public int Count { get { return m_Items.Count; } }
-        public IEnumerator<EffectParameter> GetEnumerator() { return m_Items.Values.GetEnumerator(); }
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    public class EffectParameterCollection : EffectNamedCollection<EffectParameter>
+    {
+        internal EffectParameterCollection() : base(n => new EffectParameter(n)) { }
     }
 
     public class EffectPass
@@ -70,24 +74,9 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class EffectTechniqueCollection : IEnumerable<EffectTechnique>
+    public class EffectTechniqueCollection : EffectNamedCollection<EffectTechnique>
     {
-        private Dictionary<string, EffectTechnique> m_Items = new Dictionary<string, EffectTechnique>();
-
-        public EffectTechnique this[string p_Name]
-        {
-            get
-            {
-                EffectTechnique l_Tech;
-                if (!m_Items.TryGetValue(p_Name, out l_Tech))
-                    m_Items[p_Name] = l_Tech = new EffectTechnique(p_Name);
-                return l_Tech;
-            }
-        }
-
-        public int Count { get { return m_Items.Count; } }
-        public IEnumerator<EffectTechnique> GetEnumerator() { return m_Items.Values.GetEnumerator(); }
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        internal EffectTechniqueCollection() : base(n => new EffectTechnique(n)) { }
     }
 
     public class Effect : GraphicsResource
