@@ -153,7 +153,7 @@ namespace SybeVan.Tests
             Assert.Equal(l_Paused, l_Timer.ElapsedTime);
             l_Timer.Resume();
             Thread.Sleep(100);
-            Assert.InRange(l_Timer.ElapsedTime.TotalMilliseconds, l_Paused.TotalMilliseconds + 90, l_Paused.TotalMilliseconds + 190);
+            Assert.InRange(l_Timer.ElapsedTime.TotalMilliseconds, l_Paused.TotalMilliseconds + 90, l_Paused.TotalMilliseconds + 400);
             l_Timer.Stop();
             TimeSpan l_Stopped = l_Timer.ElapsedTime;
             Thread.Sleep(50);

@@ -47,7 +47,11 @@ namespace Microsoft.Xna.Framework.Content
             if (string.IsNullOrEmpty(p_Name))
                 throw new ArgumentNullException("assetName");
             object l_Asset;
-            if (!m_Loaded.TryGetValue(p_Name, out l_Asset))
+            bool l_Cached;
+            // A game may load on a second thread while it draws.
+            lock (m_Loaded)
+                l_Cached = m_Loaded.TryGetValue(p_Name, out l_Asset);
+            if (!l_Cached)
             {
                 string l_Path = FilePath(p_Name);
                 if (!File.Exists(l_Path))
@@ -68,7 +72,8 @@ namespace Microsoft.Xna.Framework.Content
             }
             if (!(l_Asset is T))
                 throw new ContentLoadException("Error loading \"" + p_Name + "\". File contains " + (l_Asset == null ? "null" : l_Asset.GetType().FullName) + " but trying to load as " + typeof(T).FullName + ".");
-            m_Loaded[p_Name] = l_Asset;
+            lock (m_Loaded)
+                m_Loaded[p_Name] = l_Asset;
             return (T)l_Asset;
         }
 

@@ -324,18 +324,6 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             return new Font(FontFamily.GenericSansSerif, Math.Max(1, LineSpacing) * 0.75f, GraphicsUnit.Pixel);
         }
-
-        public Vector2 MeasureString(string p_Text)
-        {
-            Check(p_Text);
-            using (Font l_Font = MakeFont())
-            using (Bitmap l_Bmp = new Bitmap(1, 1))
-            using (System.Drawing.Graphics l_G = System.Drawing.Graphics.FromImage(l_Bmp))
-            {
-                SizeF l_Size = l_G.MeasureString(p_Text, l_Font);
-                return new Vector2(l_Size.Width, Math.Max(1, p_Text.Split('\n').Length) * LineSpacing);
-            }
-        }
     }
 
     public class SpriteBatch : GraphicsResource
