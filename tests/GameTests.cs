@@ -33,7 +33,7 @@ namespace SybeVan.Tests
         {
             public CountingSprite Sprite = new CountingSprite();
             public CountingPlayer First, Second;
-            public GraphicsDeviceManagerCheck Check;
+            public bool SameDevice;
             public int Frames;
 
             protected override void Initialize()
@@ -42,7 +42,7 @@ namespace SybeVan.Tests
                 Second = new CountingPlayer();
                 TWObject.UIMgr.Add(Sprite);
                 base.Initialize();
-                Check = new GraphicsDeviceManagerCheck { SameDevice = TWObject.GfxDevice == TWObject.GfxMgr.GraphicsDevice && TWObject.GfxDevice != null };
+                SameDevice = TWObject.GfxDevice == TWObject.GfxMgr.GraphicsDevice && TWObject.GfxDevice != null;
             }
 
             protected override void Update(GameTime p_GT)
@@ -53,8 +53,6 @@ namespace SybeVan.Tests
             }
         }
 
-        private class GraphicsDeviceManagerCheck { public bool SameDevice; }
-
         [Fact]
         public void GameLoop_RunsUiAudioAndEveryPlayer()
         {
@@ -63,7 +61,7 @@ namespace SybeVan.Tests
             {
                 l_Game.Content.RootDirectory = PlayerProcess.TempDir();
                 l_Game.Run();
-                Assert.True(l_Game.Check.SameDevice);
+                Assert.True(l_Game.SameDevice);
                 Assert.Same(l_Game.First, TWObject.MainPlayer);
                 Assert.Equal(new[] { l_Game.First, l_Game.Second }, TWObject.Players);
                 Assert.Equal(5, l_Game.First.Updates);
