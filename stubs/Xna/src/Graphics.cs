@@ -377,6 +377,12 @@ namespace Microsoft.Xna.Framework.Graphics
             if (p_Dest.Width == 0 || p_Dest.Height == 0)
                 return;
             Rectangle l_Src = p_Source ?? p_Texture.Bounds;
+            if (l_Src.Width == p_Dest.Width && l_Src.Height == p_Dest.Height && p_Tint == Color.White)
+            {
+                // Neither scaled nor tinted: copied as it is, without reading the pixels.
+                l_G.DrawImage(p_Texture.Bitmap, new System.Drawing.Rectangle(p_Dest.X, p_Dest.Y, p_Dest.Width, p_Dest.Height), l_Src.X, l_Src.Y, l_Src.Width, l_Src.Height, GraphicsUnit.Pixel);
+                return;
+            }
             // Scaled by hand, nearest pixel first, then tinted, as libgdiplus blends when it scales.
             Texture2D l_Target = GraphicsDevice.CurrentTarget;
             int l_Left = Math.Max(0, p_Dest.X), l_Top = Math.Max(0, p_Dest.Y);
