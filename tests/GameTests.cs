@@ -260,7 +260,9 @@ namespace SybeVan.Tests
             l_Button.Update(Engine.Time(0));
             Assert.Empty(l_Page.Commands);
             l_Button.HasFocus = true;
-            l_Button.Update(Engine.Time(0));
+            // Held for 10 updates, Space sends one command: the button then waits 10 updates.
+            for (int i = 0; i < 10; i++)
+                l_Button.Update(Engine.Time(0));
             Assert.Equal(new[] { "go:Keyboard" }, l_Page.Commands);
             Keyboard.SetKey(Keys.Space, false);
             Keyboard.SetKey(Keys.Enter, true);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -266,6 +268,10 @@ namespace SybeVan.Tests
                 l_Cam.ParentObject = new TWRenderableObject { Position = new Vector3(0, 0, 5) };
                 l_Cam.Update(Engine.Time(0));
                 AssertNear(new Vector3(-1, -3, -5), Vector3.Transform(Vector3.Zero, l_Cam.m_ViewMatrix));
+
+                TWRelativeCamera l_Relative = new TWRelativeCamera(l_World) { TargetObject = new TWModel(l_World) { Position = new Vector3(0, 0, 5) } };
+                l_Relative.Update(Engine.Time(0));
+                AssertNear(new Vector3(0, 0, -15), Vector3.Transform(Vector3.Zero, l_Relative.m_ViewMatrix));
             });
         }
 
@@ -317,6 +323,11 @@ namespace SybeVan.Tests
                 BoundingBox l_Box = TWModel.GetBoundingBoxFromModel(l_Ship.m_Model);
                 Assert.Equal(new Vector3(-1, 0, 1), l_Box.Min);
                 Assert.Equal(new Vector3(3, 4, 5), l_Box.Max);
+                l_Ship.m_Model.Bones[0].Transform = Matrix.CreateTranslation(1, 1, 1);
+                l_Box = TWModel.GetBoundingBoxFromModel(l_Ship.m_Model);
+                l_Ship.m_Model.Bones[0].Transform = Matrix.Identity;
+                Assert.Equal(new Vector3(0, 1, 2), l_Box.Min);
+                Assert.Equal(new Vector3(4, 5, 6), l_Box.Max);
 
                 Effect l_Fx = TWObject.ResMgr.LoadEffect("fx");
                 TWBaseMaterial l_Material = new TWBaseMaterial(l_World) { Shader = l_Fx, DiffuseMap = l_Ship.m_Texture };
@@ -352,8 +363,18 @@ namespace SybeVan.Tests
                 TWCamera l_Cam;
                 World l_World = CameraWorld(out l_Cam);
                 int l_Drawn = TWObject.GfxDevice.PrimitivesDrawn;
-                new TWCube(l_World).Draw(Engine.Time(0));
+                TWCube l_Cube = new TWCube(l_World);
+                l_Cube.Draw(Engine.Time(0));
                 Assert.Equal(l_Drawn + 12, TWObject.GfxDevice.PrimitivesDrawn);
+                // Each face is two triangles that meet on its diagonal: two shared corners that
+                // differ on two axes.
+                int[] l_Indices = (int[])typeof(TWCube).GetField("m_Indices", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(l_Cube);
+                for (int f = 0; f < 36; f += 6)
+                {
+                    int[] l_Shared = l_Indices.Skip(f).Take(3).Intersect(l_Indices.Skip(f + 3).Take(3)).ToArray();
+                    Assert.Equal(2, l_Shared.Length);
+                    Assert.Contains(l_Shared[0] ^ l_Shared[1], new[] { 3, 5, 6 });
+                }
 
                 TWRenderableObjectDescr l_SkyDescr = new TWRenderableObjectDescr { Name = "sky" };
                 l_SkyDescr.Params["cubemap"] = "sky";
@@ -431,12 +452,13 @@ namespace SybeVan.Tests
                 World l_World = CameraWorld(out l_Cam);
                 TWLightDescr l_Descr = new TWLightDescr { Name = "sun" };
                 l_Descr.Params["lensflare"] = "1";
-                TWOmniLight l_Light = new TWOmniLight(l_World);
+                Xna.TW3D.Lights.TWLight l_Light = new Xna.TW3D.Lights.TWLight(l_World);
                 l_Light.FromDescr(l_Descr);
                 l_World.Add(l_Light);
                 l_World.m_BGColor = Color.Black;
                 l_World.RenderToTexture = true;
                 l_World.Init();
+                Assert.Same(l_Light, Assert.Single(l_World.Lights));
                 TWLensFlare l_Flare = Assert.IsType<TWLensFlare>(Assert.Single(l_World.Objects));
                 l_Light.Position = new Vector3(1, 0, 0);
                 l_World.Update(Engine.Time(0));

@@ -126,9 +126,8 @@ namespace SybeVan.Xna
 
         public virtual void Add(TWRenderableObject p_Object)
         {
-            // Subclasses of TWLight go to the light list, which Draw does not filter by render
-            // type.
-            if (p_Object.GetType().IsSubclassOf(typeof(TWLight)))
+            // Lights go to the light list, which Draw does not filter by render type.
+            if (p_Object is TWLight)
             {
                 m_Lights.Add((TWLight)p_Object);
             }

@@ -199,9 +199,12 @@ namespace SybeVan.Xna.TW3D
         public static BoundingBox GetBoundingBoxFromModel(Model model)
         {
             BoundingBox bb = new BoundingBox(new Vector3(0,0,0),new Vector3(0,0,0));
+            // Each mesh's sphere is in its parent bone's space.
+            Matrix[] boneTransforms = new Matrix[model.Bones.Count];
+            model.CopyAbsoluteBoneTransformsTo(boneTransforms);
             for (int i = 0; i < model.Meshes.Count; i++)
             {
-                BoundingBox meshBox = BoundingBox.CreateFromSphere(model.Meshes[i].BoundingSphere);
+                BoundingBox meshBox = BoundingBox.CreateFromSphere(model.Meshes[i].BoundingSphere.Transform(boneTransforms[model.Meshes[i].ParentBone.Index]));
                 bb = (i == 0) ? meshBox : BoundingBox.CreateMerged(bb, meshBox);
             }
 

@@ -40,6 +40,7 @@ namespace SybeVan.Xna.ui
         if( p != TWControllerType.NoOne )
         {
           OnCommand( p );
+          m_NextFocus = 10;
         }
         else
         { 
@@ -48,6 +49,7 @@ namespace SybeVan.Xna.ui
           if( p != TWControllerType.NoOne)
           {
             OnCommand( p );
+            m_NextFocus = 10;
           }
         }
       }

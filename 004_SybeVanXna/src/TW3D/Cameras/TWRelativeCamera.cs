@@ -1,3 +1,5 @@
+using Microsoft.Xna.Framework;
+
 namespace SybeVan.Xna.TW3D.Cameras
 {
     public class TWRelativeCamera : TWCamera
@@ -10,6 +12,16 @@ namespace SybeVan.Xna.TW3D.Cameras
         public TWRelativeCamera(TWWorld p_World)
             : base(p_World)
         {
+        }
+
+        /// <summary>
+        /// The camera is placed relative to its target, as TWCamera places itself relative to its
+        /// parent.
+        /// </summary>
+        public override void Update(GameTime p_GT)
+        {
+            ParentObject = TargetObject;
+            base.Update(p_GT);
         }
     }
 }

@@ -53,7 +53,7 @@ namespace SybeVan.Xna.TW3D.Models
             m_Indices[12] = 6;
             m_Indices[13] = 4;
             m_Indices[14] = 5;
-            m_Indices[15] = 4;
+            m_Indices[15] = 6;
             m_Indices[16] = 5;
             m_Indices[17] = 7;
             m_Indices[18] = 0;
