@@ -101,33 +101,47 @@ namespace SybeVan.Tests
 
         /// <summary>
         /// One bone, one mesh of one part whose bounding sphere is given, with a vertex buffer, an
-        /// index buffer and a BasicEffect as shared resources.
+        /// index buffer and a BasicEffect. Format 5 shares the buffers and the effect; format 4 is
+        /// laid out as XNA 3.1 writes models: a vertex declaration, the buffers in the mesh and only
+        /// the effect shared.
         /// </summary>
         public static void Model(string p_Path, int p_Version, float p_X, float p_Y, float p_Z, float p_Radius)
         {
-            string[] l_Readers = { "ModelReader", "StringReader", "VertexBufferReader", "IndexBufferReader", "BasicEffectReader" };
-            Write(p_Path, p_Version, 0, l_Readers, 3, w =>
+            bool l_Xna31 = p_Version == 4;
+            string[] l_Readers = { "ModelReader", "StringReader", "VertexBufferReader", "IndexBufferReader", "BasicEffectReader", "VertexDeclarationReader" };
+            Write(p_Path, p_Version, 0, l_Readers, l_Xna31 ? 1 : 3, w =>
             {
+                Action l_Buffers = () =>
+                {
+                    Write7Bit(w, 3);
+                    if (!l_Xna31) { w.Write(12); w.Write(1); w.Write(0); w.Write(2); w.Write(0); w.Write(0); }
+                    w.Write(l_Xna31 ? 36 : 3); w.Write(new byte[36]);
+                    Write7Bit(w, 4); w.Write(true); w.Write(6); w.Write(new byte[6]);
+                };
                 Write7Bit(w, 1);
                 w.Write(1);
                 Write7Bit(w, 2); w.Write("Root");
                 foreach (float f in new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 }) w.Write(f);
                 w.Write((byte)0); w.Write(0);
+                // XNA 3.1: one declaration of one Vector3 position element.
+                if (l_Xna31) { w.Write(1); Write7Bit(w, 6); w.Write(1); w.Write((short)0); w.Write((short)0); w.Write(new byte[] { 2, 0, 0, 0 }); }
                 w.Write(1);
                 Write7Bit(w, 2); w.Write("Mesh");
                 w.Write((byte)1);
                 w.Write(p_X); w.Write(p_Y); w.Write(p_Z); w.Write(p_Radius);
+                if (l_Xna31) l_Buffers();
                 Write7Bit(w, 0);
                 w.Write(1);
+                if (l_Xna31) w.Write(0);
                 w.Write(0); w.Write(3); w.Write(0); w.Write(1);
+                if (l_Xna31) w.Write(0);
                 Write7Bit(w, 0);
-                Write7Bit(w, 1); Write7Bit(w, 2); Write7Bit(w, 3);
+                if (l_Xna31) Write7Bit(w, 1);
+                else { Write7Bit(w, 1); Write7Bit(w, 2); Write7Bit(w, 3); }
                 w.Write((byte)1);
                 Write7Bit(w, 0);
-                // Shared resources: vertex buffer, index buffer, effect.
-                Write7Bit(w, 3); w.Write(12); w.Write(1); w.Write(0); w.Write(2); w.Write(0); w.Write(0);
-                w.Write(3); w.Write(new byte[36]);
-                Write7Bit(w, 4); w.Write(true); w.Write(6); w.Write(new byte[6]);
+                // Shared resources: for format 5 vertex buffer and index buffer, then the effect.
+                if (!l_Xna31) l_Buffers();
                 Write7Bit(w, 5); w.Write("");
                 for (int i = 0; i < 9; i++) w.Write(1f);
                 w.Write(16f); w.Write(1f); w.Write(false);

@@ -220,6 +220,7 @@ namespace Microsoft.Xna.Framework.Content
                 case "ModelReader": return r => r.ReadModel();
                 case "EffectReader": return r => new Effect(r.Device, r.ReadBytes(r.ReadInt32()));
                 case "BasicEffectReader": return r => r.ReadBasicEffect();
+                case "VertexDeclarationReader": return r => r.ReadVertexDeclaration();
                 case "VertexBufferReader": return r => r.ReadVertexBuffer();
                 case "IndexBufferReader": return r => r.ReadIndexBuffer();
                 case "SoundEffectReader": return r => r.ReadSoundEffect();
@@ -333,20 +334,32 @@ namespace Microsoft.Xna.Framework.Content
                 for (int c = 0; c < l_Children; c++)
                     l_Bone.Children.Add(l_Model.Bones[ReadBoneReference(l_BoneCount)]);
             }
+            // XNA 3.1 lists the vertex declarations, gives each mesh its buffers and each part a
+            // stream offset and a declaration index; 4.0 gives each part shared buffers.
+            bool l_Xna31 = m_Version == 4;
+            for (int d = l_Xna31 ? ReadInt32() : 0; d > 0; d--)
+                ReadObject<VertexDeclaration>();
             int l_MeshCount = ReadInt32();
             for (int m = 0; m < l_MeshCount; m++)
             {
                 ModelMesh l_Mesh = new ModelMesh { m_Device = Device, Name = ReadObject<string>() };
                 l_Mesh.ParentBone = l_Model.Bones[ReadBoneReference(l_BoneCount)];
                 l_Mesh.BoundingSphere = new BoundingSphere(ReadVector3(), ReadSingle());
+                VertexBuffer l_Vertices = l_Xna31 ? ReadObject<VertexBuffer>() : null;
+                IndexBuffer l_Indices = l_Xna31 ? ReadObject<IndexBuffer>() : null;
                 l_Mesh.Tag = ReadObject<object>();
                 int l_PartCount = ReadInt32();
                 for (int p = 0; p < l_PartCount; p++)
                 {
-                    ModelMeshPart l_Part = new ModelMeshPart { ParentMesh = l_Mesh, VertexOffset = ReadInt32(), NumVertices = ReadInt32(), StartIndex = ReadInt32(), PrimitiveCount = ReadInt32() };
+                    int l_StreamOffset = l_Xna31 ? ReadInt32() : 0;
+                    ModelMeshPart l_Part = new ModelMeshPart { ParentMesh = l_Mesh, VertexBuffer = l_Vertices, IndexBuffer = l_Indices, VertexOffset = ReadInt32(), NumVertices = ReadInt32(), StartIndex = ReadInt32(), PrimitiveCount = ReadInt32() };
+                    int l_Declaration = l_Xna31 ? ReadInt32() : 0;
                     l_Part.Tag = ReadObject<object>();
-                    ReadSharedResource<VertexBuffer>(v => l_Part.VertexBuffer = v);
-                    ReadSharedResource<IndexBuffer>(i => l_Part.IndexBuffer = i);
+                    if (!l_Xna31)
+                    {
+                        ReadSharedResource<VertexBuffer>(v => l_Part.VertexBuffer = v);
+                        ReadSharedResource<IndexBuffer>(i => l_Part.IndexBuffer = i);
+                    }
                     ReadSharedResource<Effect>(e => l_Part.Effect = e);
                     l_Mesh.MeshParts.Add(l_Part);
                 }
@@ -358,8 +371,27 @@ namespace Microsoft.Xna.Framework.Content
             return l_Model;
         }
 
+        /// <summary>
+        /// XNA 3.1's declaration: per element a stream, offset, format, method, usage and usage
+        /// index. Its formats and usages are numbered otherwise than 4.0's, and no caller reads
+        /// them, so the stand-in keeps none.
+        /// </summary>
+        private VertexDeclaration ReadVertexDeclaration()
+        {
+            ReadBytes(ReadInt32() * 8);
+            return new VertexDeclaration(0);
+        }
+
         private VertexBuffer ReadVertexBuffer()
         {
+            // XNA 3.1's vertex buffer is plain bytes, kept as one-byte vertices: the model's
+            // declarations say how to read them.
+            if (m_Version == 4)
+            {
+                int l_Bytes = ReadInt32();
+                ReadBytes(l_Bytes);
+                return new VertexBuffer(Device, new VertexDeclaration(1), l_Bytes, BufferUsage.None);
+            }
             int l_Stride = ReadInt32(), l_Count = ReadInt32();
             VertexElement[] l_Elements = new VertexElement[l_Count];
             for (int i = 0; i < l_Count; i++)
