@@ -95,5 +95,30 @@ namespace SybeVan.Tests
             Assert.Empty(l_Handler.Received);
             Assert.Equal("kept", l_Logs.Messages[0].Message);
         }
+
+        [Fact]
+        public void Traces_FromSeveralThreadsWhileSavingAreAllKept()
+        {
+            TWLogs l_Logs = TWLogs.Instance;
+            l_Logs.Messages.Clear();
+            string l_Path = Path.Combine(PlayerProcess.TempDir(), "logs.html");
+            Thread[] l_Threads = new Thread[4];
+            for (int t = 0; t < l_Threads.Length; t++)
+            {
+                l_Threads[t] = new Thread(() => { for (int i = 0; i < 1000; i++) l_Logs.TraceInfo("line"); });
+                l_Threads[t].Start();
+            }
+            try
+            {
+                l_Logs.SaveToHtml(l_Path);
+            }
+            finally
+            {
+                foreach (Thread l_Thread in l_Threads)
+                    l_Thread.Join();
+            }
+            Assert.Equal(4000, l_Logs.Messages.Count);
+            Assert.DoesNotContain(null, l_Logs.Messages);
+        }
     }
 }

@@ -25,10 +25,9 @@ namespace SybeVan.logs
     {
         // Static stuff
 
-        private static TWLogs g_Instance = null;
+        private static TWLogs g_Instance = new TWLogs();
         /// <summary>
-        /// Lazily created on first use with no lock, so two threads arriving first at once could
-        /// each build an instance.
+        /// Made with the class, so threads that trace first at once share one instance.
         /// </summary>
         public static TWLogs Instance
         {
@@ -51,12 +50,14 @@ namespace SybeVan.logs
 
         /// <summary>
         /// Newest first: index 0 always holds the latest message, so the list and the HTML file
-        /// read in reverse time order.
+        /// read in reverse time order. Any thread may trace: the list is locked while it changes
+        /// and while SaveToHtml reads it.
         /// </summary>
         private void AddLog(TWLog p_Log)
         {
             // Store the message
-            Messages.Insert(0, p_Log);
+            lock (Messages)
+                Messages.Insert(0, p_Log);
 
             // Send to the handler
             if (LogsHandler != null)
@@ -99,6 +100,7 @@ namespace SybeVan.logs
             // Create the HTML
             string l_Html = "<html>\n\t<body>\n";
             l_Html += "\t\t<table>\n";
+            lock (Messages)
             foreach (TWLog l_Log in Messages)
             {
                 string l_Color = "#005500";
