@@ -185,6 +185,20 @@ namespace SybeVan.Tests
             }
         }
 
+        [Fact]
+        public void Extract_OfAHiDefTextureWritesNoFileAndFails()
+        {
+            string l_Dir = PlayerProcess.TempDir();
+            string l_File = Path.Combine(l_Dir, "hidef.xnb"), l_Out = Path.Combine(l_Dir, "out.png");
+            XnbWriter.Texture(l_File, 5, 4, 4, 0xFF0000FF, 1);
+            using (PlayerProcess l_Player = new PlayerProcess(40, "-extract " + l_File + " -output_dir " + l_Out))
+            {
+                Assert.True(l_Player.WaitForExit(30000));
+                Assert.NotEqual(0, l_Player.ExitCode);
+                Assert.False(File.Exists(l_Out));
+            }
+        }
+
         [Theory]
         [InlineData(31)]
         [InlineData(40)]
@@ -199,6 +213,10 @@ namespace SybeVan.Tests
                 using (Bitmap l_Shot = PlayerProcess.Screen())
                     Assert.False(IsColor(l_Shot, 400, 300, Color.Red));
                 Assert.Equal("INFOS|Texture2D|png,jpg", l_Player.Query());
+                // Two lines in one write, then one line across two writes.
+                l_Player.Write("QUERY\r\nQUERY\r\nQU");
+                l_Player.Write("ERY\r\n");
+                Assert.Equal(string.Join("\r\n", "INFOS|Texture2D|png,jpg", "INFOS|Texture2D|png,jpg", "INFOS|Texture2D|png,jpg"), l_Player.Read(3));
                 l_Player.Send("UPDATEPOS|100|50|300|200");
                 using (Bitmap l_Shot = PlayerProcess.Screen())
                 {
@@ -219,12 +237,14 @@ namespace SybeVan.Tests
             }
         }
 
-        [Fact]
-        public void HostLink_EmbeddedPlayerEndsWithTheLink()
+        [Theory]
+        [InlineData(31)]
+        [InlineData(40)]
+        public void HostLink_EmbeddedPlayerEndsWithTheLink(int p_Version)
         {
             string l_File = Path.Combine(PlayerProcess.TempDir(), "red.xnb");
-            XnbWriter.Texture(l_File, 5, 4, 4, 0xFF0000FF);
-            using (PlayerProcess l_Player = new PlayerProcess(40, "-embed -i " + l_File))
+            XnbWriter.Texture(l_File, Format(p_Version), 4, 4, 0xFF0000FF);
+            using (PlayerProcess l_Player = new PlayerProcess(p_Version, "-embed -i " + l_File))
             {
                 l_Player.Connect();
                 l_Player.Disconnect();

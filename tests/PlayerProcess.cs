@@ -30,6 +30,8 @@ namespace SybeVan.Tests
 
         public bool WaitForExit(int p_Ms) { return m_Process.WaitForExit(p_Ms); }
 
+        public int ExitCode { get { return m_Process.ExitCode; } }
+
         /// <summary>Connects to the player's host link once it listens.</summary>
         public void Connect()
         {
@@ -45,20 +47,35 @@ namespace SybeVan.Tests
             Thread.Sleep(2500);
         }
 
-        public void Send(string p_Line)
+        public void Send(string p_Line) { Write(p_Line + "\r\n"); }
+
+        /// <summary>Sends the text as it is, in one write, and gives the player time to act on it.</summary>
+        public void Write(string p_Text)
         {
-            byte[] l_Bytes = Encoding.UTF8.GetBytes(p_Line + "\r\n");
+            byte[] l_Bytes = Encoding.UTF8.GetBytes(p_Text);
             m_Client.GetStream().Write(l_Bytes, 0, l_Bytes.Length);
-            // The player takes one receive as one line.
             Thread.Sleep(300);
+        }
+
+        /// <summary>Reads until the player has answered p_Lines lines.</summary>
+        public string Read(int p_Lines)
+        {
+            string l_Text = "";
+            byte[] l_Buffer = new byte[256];
+            while (l_Text.Split('\n').Length <= p_Lines)
+            {
+                int l_Length = m_Client.GetStream().Read(l_Buffer, 0, l_Buffer.Length);
+                if (l_Length == 0)
+                    break;
+                l_Text += Encoding.UTF8.GetString(l_Buffer, 0, l_Length);
+            }
+            return l_Text.Trim();
         }
 
         public string Query()
         {
             Send("QUERY");
-            byte[] l_Buffer = new byte[256];
-            int l_Length = m_Client.GetStream().Read(l_Buffer, 0, l_Buffer.Length);
-            return Encoding.UTF8.GetString(l_Buffer, 0, l_Length).Trim();
+            return Read(1);
         }
 
         public void Disconnect()

@@ -79,8 +79,9 @@ namespace AssetPlayer
             if(ParamsParser.Instance.ExtractMode)
             {
                 // The summary file is never written here, because OutPath is the export target in
-                // this mode.
-                m_Selector.ExportTo(ParamsParser.Instance.OutPath);
+                // this mode. A failed export ends the player with exit code 1.
+                if (!m_Selector.ExportTo(ParamsParser.Instance.OutPath))
+                    Environment.ExitCode = 1;
                 Exit();
             }
         }
@@ -147,7 +148,9 @@ namespace AssetPlayer
                 try
                 {
 
-					// m_InfoRect is never resized, so this background draw covers nothing.
+					// The backing spans the window, down past the title and the asset's lines.
+					m_InfoRect.Width = m_Graphics.GraphicsDevice.Viewport.Width;
+					m_InfoRect.Height = 20 + m_Selector.Infos.Split('\n').Length * m_InfoFont.LineSpacing;
 					spriteBatch.Draw(m_SinglePixelTexture, m_InfoRect, m_InfoBGCol);
                     spriteBatch.DrawString(m_InfoFont, "Infos (press i to toggle)", new Vector2(2, 2), m_InfoTitleCol);
                     spriteBatch.DrawString(m_InfoFont, m_Selector.Infos, new Vector2(2, 20), m_InfoFGCol);

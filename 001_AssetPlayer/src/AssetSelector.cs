@@ -45,7 +45,8 @@ namespace AssetPlayer
             bool l_Success = false;
             string l_XNBName = "";
             m_AppContent = p_Content;
-            m_GenerateOut = ParamsParser.Instance.OutPath != "";
+            // In extract mode OutPath is the export target, not the summary file.
+            m_GenerateOut = ParamsParser.Instance.OutPath != "" && !ParamsParser.Instance.ExtractMode;
             m_Outfile.XNBPath = ParamsParser.Instance.XNBPath;
             // Check filepath
             if (m_Outfile.XNBPath != "")
@@ -202,6 +203,10 @@ namespace AssetPlayer
             }
             catch (Exception ex)
             {
+                // A texture that loaded but could not be extracted: Init reports it and writes
+                // no summary.
+                if (l_Success)
+                    throw;
                 // This file is not a texture Format
             }
             return l_Success;

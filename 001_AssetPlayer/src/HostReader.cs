@@ -16,7 +16,7 @@ namespace AssetPlayer
         public static HostReader Instance;
         private Thread m_EventThread;
 
-        private byte[] m_Buffer = new byte[256];
+        private StreamReader m_Reader;
         private Socket m_ClientSocket;
         private Socket m_ServerSocket = new Socket(AddressFamily.InterNetwork,
                                                    SocketType.Stream,
@@ -55,6 +55,11 @@ namespace AssetPlayer
             try
             {
                 ThreadStatus = "Release";
+                // Closing the sockets ends a blocking Accept or Receive, which an abort does not
+                // interrupt.
+                m_ServerSocket.Close();
+                if (m_ClientSocket != null)
+                    m_ClientSocket.Close();
                 // m_EventThread is null when Init was skipped or failed; the catch absorbs that.
                 m_EventThread.Abort();
             }
@@ -153,8 +158,8 @@ namespace AssetPlayer
         }
 
         /// <summary>
-        /// One Receive is treated as one line; several lines arriving together, or one line split
-        /// across receives, are not separated.
+        /// Reads up to the next line end, however the host's lines arrive: several in one receive,
+        /// or one across several.
         /// </summary>
         private string ReadLine()
         {
@@ -163,21 +168,24 @@ namespace AssetPlayer
             {
                 try
                 {
-                    int l_RecvLength = m_ClientSocket.Receive(m_Buffer);
+                    if (m_Reader == null)
+                        m_Reader = new StreamReader(new NetworkStream(m_ClientSocket), Encoding.UTF8);
+                    l_Line = m_Reader.ReadLine();
                     // Nothing received: the host closed the link, which ends the loop.
-                    if (l_RecvLength == 0)
+                    if (l_Line == null)
+                    {
                         ThreadStatus = "Closed";
-                    // A 256-byte receive makes this index out of range; the catch then returns an
-                    // empty line, which the loop skips.
-                    m_Buffer[l_RecvLength] = 0;
-                    m_Buffer[l_RecvLength+1] = 0;
-                    l_Line = Encoding.UTF8.GetString(m_Buffer).Trim();
-                    l_RecvLength = l_Line.IndexOf('\0');
-                    if(l_RecvLength >= 0)
-                        l_Line = l_Line.Substring(0, l_RecvLength).Trim();
+                        l_Line = "";
+                    }
+                    l_Line = l_Line.Trim();
+                    int l_End = l_Line.IndexOf('\0');
+                    if(l_End >= 0)
+                        l_Line = l_Line.Substring(0, l_End).Trim();
                 }
                 catch (Exception ex)
                 {
+                    // A failed receive ends the loop too, rather than failing again at once.
+                    ThreadStatus = "Closed";
                     l_Line = "";
                 }
             }

@@ -52,6 +52,7 @@ namespace AssetPlayer
             Viewport v = AssetPlayer.Instance.m_Graphics.GraphicsDevice.Viewport;
             v.X = 0;
             v.Y = 0;
+            AssetPlayer.Instance.m_Graphics.GraphicsDevice.Viewport = v;
             if (m_Form.Width != p_Width || m_Form.Height != p_Height)
             {
                 m_Form.Width = p_Width;

@@ -20,7 +20,7 @@ namespace AssetPlayer
         }
 
         /// <summary>
-        /// Always returns false, even after a successful write.
+        /// True once the file is written; a failure is shown in the info overlay.
         /// </summary>
         public bool Generate()
         {
@@ -35,9 +35,11 @@ namespace AssetPlayer
                 TextWriter tw = File.CreateText(ParamsParser.Instance.OutPath);
                 tw.Write(l_IniContent);
                 tw.Close();
+                l_Success = true;
             }
             catch (Exception ex)
             {
+                AssetPlayer.Instance.Infos = "Err: " + ex.Message;
             }
             return l_Success;
         }

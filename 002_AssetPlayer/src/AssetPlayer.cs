@@ -60,7 +60,9 @@ namespace AssetPlayer
 
             if (ParamsParser.Instance.ExtractMode)
             {
-                this.m_Selector.ExportTo(ParamsParser.Instance.OutPath);
+                // A failed export ends the player with exit code 1.
+                if (!this.m_Selector.ExportTo(ParamsParser.Instance.OutPath))
+                    Environment.ExitCode = 1;
                 this.Exit();
             }
         }
@@ -126,6 +128,9 @@ namespace AssetPlayer
             {
                 try
                 {
+                    // The backing spans the window, down past the title and the asset's lines.
+                    this.m_InfoRect.Width = GraphicsDevice.Viewport.Width;
+                    this.m_InfoRect.Height = 20 + this.m_Selector.Infos.Split('\n').Length * this.m_InfoFont.LineSpacing;
                     this.m_SpriteBatch.Draw(this.m_SinglePixelTexture, this.m_InfoRect, this.m_InfoBGCol);
                     this.m_SpriteBatch.DrawString(this.m_InfoFont, "Infos (press i to toggle)", new Vector2(2, 2), this.m_InfoTitleCol);
                     this.m_SpriteBatch.DrawString(this.m_InfoFont, this.m_Selector.Infos, new Vector2(2, 20), this.m_InfoFGCol);

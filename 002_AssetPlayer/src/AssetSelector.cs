@@ -46,7 +46,8 @@ namespace AssetPlayer
             string validName = "";
             this.m_AppContent = p_Content;
 
-            this.m_GenerateOut = (ParamsParser.Instance.OutPath != "");
+            // In extract mode OutPath is the export target, not the digest.
+            this.m_GenerateOut = (ParamsParser.Instance.OutPath != "" && !ParamsParser.Instance.ExtractMode);
             this.m_Outfile.XNBPath = ParamsParser.Instance.XNBPath;
 
             if (this.m_Outfile.XNBPath != "")
@@ -113,6 +114,9 @@ namespace AssetPlayer
             switch (this.m_AssetType)
             {
                 case AssetType.Texture2D:
+                    // A texture built for the HiDef profile is known but was not loaded.
+                    if (this.Texture == null)
+                        break;
                     if (Directory.Exists(p_path))
                     {
                         if (this.m_XNBFileInfo.Extension.ToLower() == ".xnb")
@@ -175,6 +179,10 @@ namespace AssetPlayer
             }
             catch (Exception ex)
             {
+                // A texture that loaded but could not be extracted: Init reports it and writes no
+                // digest.
+                if (ok)
+                    throw;
                 if (ex.Message.IndexOf("for the HiDef profile") > 0)
                 {
                     this.m_Outfile.AssetType = "Texture2D";

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 
@@ -13,7 +14,7 @@ namespace AssetPlayer
         public static HostReader Instance;
         private Socket m_ClientSocket;
         private Socket m_ServerSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-        private byte[] m_Buffer = new byte[256];
+        private StreamReader m_Reader;
         private Thread m_EventThread;
         public string ThreadStatus = "";
 
@@ -45,6 +46,11 @@ namespace AssetPlayer
             try
             {
                 this.ThreadStatus = "Release";
+                // Closing the sockets ends a blocking Accept or Receive, which an abort does not
+                // interrupt.
+                this.m_ServerSocket.Close();
+                if (this.m_ClientSocket != null)
+                    this.m_ClientSocket.Close();
                 this.m_EventThread.Abort();
             }
             catch (Exception)
@@ -133,6 +139,10 @@ namespace AssetPlayer
             }
         }
 
+        /// <summary>
+        /// Reads up to the next line end, however the host's lines arrive: several in one receive,
+        /// or one across several.
+        /// </summary>
         private string ReadLine()
         {
             string line = "";
@@ -140,12 +150,14 @@ namespace AssetPlayer
             {
                 try
                 {
-                    int length = this.m_ClientSocket.Receive(this.m_Buffer, this.m_Buffer.Length - 2, SocketFlags.None);
-                    if (length == 0)
+                    if (this.m_Reader == null)
+                        this.m_Reader = new StreamReader(new NetworkStream(this.m_ClientSocket), Encoding.UTF8);
+                    line = this.m_Reader.ReadLine();
+                    if (line == null)
+                    {
                         this.ThreadStatus = "Closed";
-                    this.m_Buffer[length] = 0;
-                    this.m_Buffer[length + 1] = 0;
-                    line = Encoding.UTF8.GetString(this.m_Buffer);
+                        line = "";
+                    }
                     line = line.Trim();
                     int num2 = line.IndexOf('\0');
                     if (num2 >= 0)
@@ -156,6 +168,8 @@ namespace AssetPlayer
                 }
                 catch (Exception)
                 {
+                    // A failed receive ends the loop, rather than failing again at once.
+                    this.ThreadStatus = "Closed";
                     line = "";
                 }
             }

@@ -42,6 +42,7 @@ namespace AssetPlayer
             Viewport port = AssetPlayer.Instance.m_Graphics.GraphicsDevice.Viewport;
             port.X = 0;
             port.Y = 0;
+            AssetPlayer.Instance.m_Graphics.GraphicsDevice.Viewport = port;
 
             if (this.m_Form.Width != p_Width || this.m_Form.Height != p_Height)
             {

@@ -30,9 +30,11 @@ namespace AssetPlayer
                 TextWriter tw = File.CreateText(ParamsParser.Instance.OutPath);
                 tw.Write(content);
                 tw.Close();
+                ok = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AssetPlayer.Instance.Infos = "Err: " + ex.Message;
             }
 
             return (ok);
