@@ -21,7 +21,7 @@ namespace SybeVan.Tests
             foreach (string l_Song in new[] { "a", "b", "c" })
                 XnbWriter.Song(Engine.Xnb(p_Dir, "Soundtracks/" + l_Song), 10000);
             File.WriteAllText(Path.Combine(p_Dir, "playlist.smil"),
-                "<smil><body><seq><audio src='a' title='A' author='X'/><audio src='b' title='B'/><audio title='none'/><audio src='c'/></seq></body></smil>");
+                "<smil><body><seq><audio src='a' title='A' author='X'/><!-- next --><audio src='b' title='B'/><audio title='none'/><audio src='c'/></seq></body></smil>");
             Directory.CreateDirectory(Path.Combine(p_Dir, "Content/Audio"));
             foreach (string l_File in new[] { "game.xgs", "sounds.xsb", "waves.xwb" })
                 File.WriteAllText(Path.Combine(p_Dir, "Content/Audio", l_File), "xact");

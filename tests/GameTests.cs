@@ -110,7 +110,7 @@ namespace SybeVan.Tests
             Assert.Equal(-120f, l_Ctrl.DAltX);
             Assert.True(l_Ctrl.ABtn);
             Assert.Equal(300, Mouse.GetState().X);
-            Assert.Equal(new Vector2(300000, 240000), TWController.GetMousePos());
+            Assert.Equal(new Vector2(0.3f, 0.375f), TWController.GetMousePos());
             Engine.ResetInput();
         }
 

@@ -112,6 +112,31 @@ namespace SybeVan.Tests
             });
         }
 
+        [Fact]
+        public void ResMgr_AsyncLoadWhileTheLoaderRunsLeavesTheGroupToIt()
+        {
+            Engine.Run(p_Dir =>
+            {
+                XnbWriter.Texture(Engine.Xnb(p_Dir, "Textures/single_pixel"), 5, 1, 1, 0xFFFFFFFF);
+                File.WriteAllText(Path.Combine(p_Dir, "Content/assets.xml"), "<assets><group id='slow'><layout name='wait' src='wait.xml'/></group></assets>");
+                // The loader waits in this layout until the test writes it.
+                Directory.CreateDirectory(Path.Combine(p_Dir, "Content/Layouts"));
+                using (System.Diagnostics.Process l_Fifo = System.Diagnostics.Process.Start("mkfifo", Path.Combine(p_Dir, "Content/Layouts/wait.xml")))
+                    l_Fifo.WaitForExit();
+            }, p_Game =>
+            {
+                var l_Res = TWObject.ResMgr;
+                Assert.True(l_Res.AsyncLoadAssetsGroup("slow"));
+                // Another process writes it: the loader holds it open without sharing.
+                File.WriteAllText("only.xml", "<ui><states/></ui>");
+                using (System.Diagnostics.Process l_Copy = System.Diagnostics.Process.Start("cp", "only.xml Content/Layouts/wait.xml"))
+                    l_Copy.WaitForExit();
+                Assert.True(l_Res.WaitForCompleteLoad("slow"));
+                Assert.Equal("Content/Layouts/wait.xml", l_Res.Layouts["wait"].Filename);
+                Assert.DoesNotContain("StartAsyncLoad", File.ReadAllText("logs.htm"));
+            });
+        }
+
         private static string TWResourceMgrText(string p_Id) { return SybeVan.Xna.ResourceMgr.TWResourceMgr.GetText(p_Id); }
 
         [Fact]
@@ -194,6 +219,18 @@ namespace SybeVan.Tests
             Assert.True(TWHelper.ParseBool("yes"));
             Assert.Equal(1.5f, TWHelper.ParseFloat("1.5"));
             Assert.Equal(0f, TWHelper.ParseFloat("abc"));
+            System.Globalization.CultureInfo l_Culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                // The dot groups thousands there: it is read as the decimal point all the same.
+                Assert.Equal(1.5f, TWHelper.ParseFloat("1.5"));
+                Assert.Equal(1.5f, TWHelper.ParseFloat("1,5"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = l_Culture;
+            }
             Assert.Equal(-Vector2.UnitY, TWHelper.ParseVector2("Up"));
             Assert.Equal(new Vector2(1, 2), TWHelper.ParseVector2("(1;2)"));
             Assert.Equal(Vector2.Zero, TWHelper.ParseVector2("(1)"));

@@ -150,11 +150,18 @@ namespace SybeVan.Tests
 
                 string l_Path = Path.Combine(p_Game.Dir, "menu.xml");
                 Assert.True(l_Layout.SaveToFile(l_Path));
+                File.WriteAllText(l_Path, File.ReadAllText(l_Path).Replace("<states>", "<states><!-- note -->").Replace("<children>", "<children><!-- note -->"));
                 TWLayoutDescr l_Read = new TWLayoutDescr();
                 Assert.True(l_Read.LoadFromFile(l_Path));
                 Assert.Equal(l_Path, l_Read.Filename);
                 TWLayoutStateDescr l_ReadOptions = l_Read.UIStates["Options"];
                 Assert.Same(l_Read.UIStates["Initial"], l_ReadOptions.PrevState);
+                // The file's states replace the layout's own, so its first state has none before it.
+                Assert.Null(l_Read.FirstState.PrevState);
+                TWLayoutDescr l_Stateless = new TWLayoutDescr();
+                l_Stateless.RemoveState("Initial");
+                Assert.True(l_Stateless.LoadFromFile(l_Path));
+                Assert.Same(l_Stateless.FirstState, l_Stateless.LastState.PrevState);
                 TWLayoutItemDescr l_ReadOk = l_ReadOptions.MainFrame.Children["ok"];
                 Assert.Equal("OK", l_ReadOk.Text);
                 Assert.Equal("go", l_ReadOk.Verb);
@@ -457,7 +464,13 @@ namespace SybeVan.Tests
                 l_World.Add(l_Light);
                 l_World.m_BGColor = Color.Black;
                 l_World.RenderToTexture = true;
+                Xna.TW3D.Lights.TWLight l_Late = new Xna.TW3D.Lights.TWLight(l_World);
+                l_World.Add(l_Late);
                 l_World.Init();
+                // A flare switched on after Init is not made, and the light still updates.
+                l_Late.LensFlare = true;
+                l_Late.Update(Engine.Time(0));
+                l_World.Remove(l_Late);
                 Assert.Same(l_Light, Assert.Single(l_World.Lights));
                 TWLensFlare l_Flare = Assert.IsType<TWLensFlare>(Assert.Single(l_World.Objects));
                 l_Light.Position = new Vector3(1, 0, 0);

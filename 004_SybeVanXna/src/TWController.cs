@@ -530,7 +530,7 @@ namespace SybeVan.Xna
         public static Vector2 GetMousePos()
         {
             MouseState state = Mouse.GetState();
-            Vector2 ret = new Vector2(state.X * 1000, state.Y * 800);
+            Vector2 ret = new Vector2(state.X / 1000.0f, state.Y / 800.0f);
             return ret;
         }
     }

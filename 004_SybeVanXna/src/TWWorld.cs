@@ -161,6 +161,8 @@ namespace SybeVan.Xna
         public virtual void Remove(TWRenderableObject p_Object)
         {
             m_Objects.Remove(p_Object);
+            // A light was added to the light list.
+            m_Lights.Remove(p_Object as TWLight);
         }
 
         public virtual void Remove(TWWorld p_Object)

@@ -70,6 +70,9 @@ namespace SybeVan.Xna.Audio
 
             if (l_SFX != null)
             {
+                // The previous instance has stopped playing: it is released before it is replaced.
+                if (m_CurSound != null)
+                    m_CurSound.Dispose();
                 m_CurSound = l_SFX.CreateInstance();
                 m_CurSound.Play();
             }

@@ -50,10 +50,10 @@ namespace SybeVan.Xna.Audio
                 // get playlist node
                 XmlElement l_Playlist = l_XmlDoc.DocumentElement.SelectSingleNode("body/seq") as XmlElement;
 
-                // iterate through songs
-                for ( l_Playlist = l_Playlist.FirstChild as XmlElement;
+                // iterate through songs, passing over comments and other nodes between them
+                for ( l_Playlist = l_Playlist.SelectSingleNode("*") as XmlElement;
                        l_Playlist != null;
-                       l_Playlist = l_Playlist.NextSibling as XmlElement)
+                       l_Playlist = l_Playlist.SelectSingleNode("following-sibling::*") as XmlElement)
                 {
 
                     // if the direct childs are songs, load them

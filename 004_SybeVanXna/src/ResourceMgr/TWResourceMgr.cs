@@ -188,8 +188,8 @@ namespace SybeVan.Xna.ResourceMgr
             {
                 try
                 {
-                    // The stream is never closed here, so the file can stay open after loading.
-                    loc_Texture = Texture2D.FromStream(GfxDevice, new FileStream(p_Name, FileMode.Open));
+                    using (FileStream loc_Stream = new FileStream(p_Name, FileMode.Open))
+                        loc_Texture = Texture2D.FromStream(GfxDevice, loc_Stream);
                 }
                 catch (Exception) { }
             }
@@ -412,7 +412,7 @@ namespace SybeVan.Xna.ResourceMgr
                         }
                         else
                         {
-                            Logs.TraceError("Could not load the asset group from:\n" + loc_Element.ToString());
+                            Logs.TraceError("Could not load the asset group from:\n" + loc_Element.OuterXml);
                         }
                     }
                 }
@@ -444,8 +444,14 @@ namespace SybeVan.Xna.ResourceMgr
 
             try
             {
-                // A Thread can run only once, so a finished loader is replaced; starting one that
-                // is still running throws and is logged.
+                // A loader that is still running reaches every deferred group not loaded yet, so it
+                // is left to do so.
+                if (m_LoadThread.IsAlive)
+                {
+                    return loc_Result;
+                }
+
+                // A Thread can run only once, so a finished loader is replaced.
                 if (m_LoadThread.ThreadState != ThreadState.Unstarted && !m_LoadThread.IsAlive)
                 {
                     m_LoadThread = new Thread(new ThreadStart(_ThreadLoop));

@@ -76,9 +76,9 @@ namespace SybeVan
         }
 
         /// <summary>
-        /// The first parse uses the current culture. If that fails, dots are swapped for commas so
-        /// that "1.5" still reads as 1.5 where the comma is the decimal separator. Returns 0 if
-        /// both attempts fail.
+        /// The first parse uses the current culture, without group separators. If that fails, dots
+        /// are swapped for commas so that "1.5" still reads as 1.5 where the comma is the decimal
+        /// separator and the dot groups thousands. Returns 0 if both attempts fail.
         /// </summary>
         public static float ParseFloat(string p_String)
         {
@@ -86,7 +86,7 @@ namespace SybeVan
 
             try
             {
-                l_Res = float.Parse(p_String);
+                l_Res = float.Parse(p_String, NumberStyles.Float);
             }
             catch (Exception e)
             {

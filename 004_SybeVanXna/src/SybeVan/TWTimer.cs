@@ -99,11 +99,11 @@ namespace SybeVan
         //
         public void Pause()
         {
-            // Pausing twice would save Paused as the previous state, and Resume would then fall
-            // back to Running.
+            // A second Pause keeps the state from before the first, so Resume still goes back to it.
             // The time run so far is taken in before the timer stops counting.
             Update();
-            m_PrevState = m_State;
+            if (m_State != TWTimerState.Paused)
+                m_PrevState = m_State;
             m_State = TWTimerState.Paused;
         }
 
@@ -125,9 +125,10 @@ namespace SybeVan
         //
         public override string ToString()
         {
-            // The last field shows tenths of a second; for example, 1234 ms gives 2. The
-            // ElapsedTime property is read four times, so each read updates the timer.
-            string ret = String.Format("{0:00}:{1:00}:{2:00}.{3:0}", ElapsedTime.Hours, ElapsedTime.Minutes, ElapsedTime.Seconds, ElapsedTime.Milliseconds / 100 );
+            // The last field shows tenths of a second; for example, 1234 ms gives 2. The time is
+            // read once, so all the fields show the same moment.
+            TimeSpan l_Time = ElapsedTime;
+            string ret = String.Format("{0:00}:{1:00}:{2:00}.{3:0}", l_Time.Hours, l_Time.Minutes, l_Time.Seconds, l_Time.Milliseconds / 100 );
             return ret;
         }
     }

@@ -125,9 +125,8 @@ namespace SybeVan.Xna.Descriptors.TW3D
 			try
 			{
 				XmlSerializer serializer = new XmlSerializer(this.GetType());
-				TextWriter writer = new StreamWriter(p_FileName);
-				serializer.Serialize(writer, this);
-				writer.Close(); 
+				using (TextWriter writer = new StreamWriter(p_FileName))
+					serializer.Serialize(writer, this);
 			}
 			catch (Exception ex)
 			{

@@ -123,8 +123,9 @@ namespace SybeVan.Xna.Descriptors.UI
     {
       bool retVal = true;
 
-      // Clears the base descriptor; the states dictionary is not emptied here.
+      // Clears the base descriptor and the states, so the file's states are linked in its order.
       this.Clear();
+      m_UIStates.Clear();
 
       try
       {
@@ -134,9 +135,10 @@ namespace SybeVan.Xna.Descriptors.UI
 
         XmlElement node = doc.SelectSingleNode("ui/states") as XmlElement;
 
+        // Comments and other nodes between the states are passed over.
         if( node != null ) // FC
         {
-          node = node.FirstChild as XmlElement;
+          node = node.SelectSingleNode("*") as XmlElement;
         }
 
         while( node != null )
@@ -148,20 +150,20 @@ namespace SybeVan.Xna.Descriptors.UI
             //Add this state
             TWLayoutStateDescr prev = this.LastState;
 
-            // A duplicate name replaces the stored state, but the state it replaces stays linked
-            // in the chain.
+            // A name that stands twice in the file replaces the stored state, but the state it
+            // replaces stays linked in the chain.
             if( m_UIStates.ContainsKey( newState.Name ) == true ) // FC
               m_UIStates[ newState.Name ] = newState;
             else
               m_UIStates.Add(newState.Name, newState);
 
             newState.PrevState = prev;
-            // prev is null when no states exist, and this line would then throw, which the catch
-            // below logs.
-            prev.NextState = newState;
+            // prev is null for the first state.
+            if( prev != null ) // FC
+              prev.NextState = newState;
           }
 
-          node = node.NextSibling as XmlElement;
+          node = node.SelectSingleNode("following-sibling::*") as XmlElement;
         }
 
         Filename = p_FileName;

@@ -114,6 +114,7 @@ namespace SybeVan.Xna.Descriptors.UI
 
 			p_Node.SetAttribute("fgcolor", TWHelper.ColorToString(this.ForeColor));
 			p_Node.SetAttribute("bgcolor", TWHelper.ColorToString(this.BackColor));
+			p_Node.SetAttribute("altcolor", TWHelper.ColorToString(this.AltColor));
 
 			p_Node.SetAttribute("x", this.X.ToString());
 			p_Node.SetAttribute("y", this.Y.ToString());
@@ -168,6 +169,7 @@ namespace SybeVan.Xna.Descriptors.UI
 
 			if (p_Node.HasAttribute("fgcolor")) this.ForeColor = TWHelper.ParseColor(p_Node.GetAttribute("fgcolor"));
 			if (p_Node.HasAttribute("bgcolor")) this.BackColor = TWHelper.ParseColor(p_Node.GetAttribute("bgcolor"));
+			if (p_Node.HasAttribute("altcolor")) this.AltColor = TWHelper.ParseColor(p_Node.GetAttribute("altcolor"));
 
 			if (p_Node.HasAttribute("x")) this.X = TWHelper.ParseInt(p_Node.GetAttribute("x"));
 			if (p_Node.HasAttribute("y")) this.Y = TWHelper.ParseInt(p_Node.GetAttribute("y"));
@@ -186,7 +188,8 @@ namespace SybeVan.Xna.Descriptors.UI
             XmlElement childs = p_Node.SelectSingleNode("children") as XmlElement;
             if (childs != null)
             {
-                childs = childs.FirstChild as XmlElement;
+                // Comments and other nodes between the items are passed over.
+                childs = childs.SelectSingleNode("*") as XmlElement;
                 while (childs != null)
                 {
                     TWLayoutItemDescr ld = new TWLayoutItemDescr();
@@ -200,7 +203,7 @@ namespace SybeVan.Xna.Descriptors.UI
                             ld.Parent = this;
                         }
                     }
-                    childs = childs.NextSibling as XmlElement;
+                    childs = childs.SelectSingleNode("following-sibling::*") as XmlElement;
                 }
             }
 

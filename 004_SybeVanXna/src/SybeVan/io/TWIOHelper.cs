@@ -18,11 +18,16 @@ namespace SybeVan.io
         return false;
       }
 
-      XmlSerializer serializer = new XmlSerializer( p_Type );
+      try
+      {
+        XmlSerializer serializer = new XmlSerializer( p_Type );
       
-      serializer.Serialize( fs, p_Object );
-
-      fs.Close();
+        serializer.Serialize( fs, p_Object );
+      }
+      finally
+      {
+        fs.Close();
+      }
 
       return true;
     }

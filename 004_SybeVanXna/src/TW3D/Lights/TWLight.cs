@@ -68,8 +68,8 @@ namespace SybeVan.Xna.TW3D.Lights
 
     public override void Update(GameTime p_GT)
     {
-      // Turning LensFlare on after Init leaves m_LensFlare null, and this block would then throw.
-      if( LensFlare == true )
+      // The flare made at Init follows the light, and is hidden while LensFlare is off.
+      if( m_LensFlare != null )
       {
         m_LensFlare.Visible  = LensFlare;
         m_LensFlare.Position = Position;

@@ -329,14 +329,13 @@ namespace SybeVan.Xna.TW3D.Models
         LoadHighField( m_HeightMapPath );
       }
 
-      InitGeometry();
-
-      return true;
+      // Without a height field there is no geometry, and Init fails.
+      return InitGeometry();
     }
 
     public override void Draw(GameTime p_time)
     {
-      if( Visible == false )
+      if( Visible == false || m_VB == null )
       {
         return;
       }
