@@ -201,6 +201,8 @@ namespace SybeVan.Tests
                 l_World.Add(l_Hidden);
                 l_World.Add(l_Sub);
                 Assert.Same(l_Cam, l_Sub.m_ActiveCam);
+                // The parent keeps its sub-world from clearing what was drawn before it.
+                Assert.Same(l_World, l_Sub.m_World);
                 Assert.Same(l_World, l_A.m_World);
 
                 l_World.Init();
