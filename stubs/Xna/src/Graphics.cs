@@ -383,6 +383,14 @@ namespace Microsoft.Xna.Framework.Graphics
                 l_G.DrawImage(p_Texture.Bitmap, new System.Drawing.Rectangle(p_Dest.X, p_Dest.Y, p_Dest.Width, p_Dest.Height), l_Src.X, l_Src.Y, l_Src.Width, l_Src.Height, GraphicsUnit.Pixel);
                 return;
             }
+            if (l_Src.Width == 1 && l_Src.Height == 1)
+            {
+                // One texel over the whole rectangle: filled with its tinted colour.
+                System.Drawing.Color c = p_Texture.Bitmap.GetPixel(l_Src.X, l_Src.Y);
+                using (SolidBrush l_Brush = new SolidBrush(System.Drawing.Color.FromArgb(c.A * p_Tint.A / 255, c.R * p_Tint.R / 255, c.G * p_Tint.G / 255, c.B * p_Tint.B / 255)))
+                    l_G.FillRectangle(l_Brush, p_Dest.X, p_Dest.Y, p_Dest.Width, p_Dest.Height);
+                return;
+            }
             // Scaled by hand, nearest pixel first, then tinted, as libgdiplus blends when it scales.
             Texture2D l_Target = GraphicsDevice.CurrentTarget;
             int l_Left = Math.Max(0, p_Dest.X), l_Top = Math.Max(0, p_Dest.Y);
