@@ -67,8 +67,14 @@ namespace SybeVan.Tests
                 using (Bitmap l_Shot = PlayerProcess.Screen())
                     Assert.False(HasText(l_Shot, 200));
                 using (PlayerProcess l_Second = new PlayerProcess(40, "-i " + l_File))
-                using (Bitmap l_Shot = PlayerProcess.Screen())
-                    Assert.True(HasText(l_Shot, 200));
+                {
+                    // Nothing connects to the second player, so the screen is read until it has drawn.
+                    bool l_Shown = false;
+                    for (int i = 0; i < 10 && !l_Shown; i++)
+                        using (Bitmap l_Shot = PlayerProcess.Screen())
+                            l_Shown = HasText(l_Shot, 200);
+                    Assert.True(l_Shown);
+                }
             }
         }
 

@@ -10,7 +10,8 @@ namespace SybeVan.Xna.TW3D.Models
     /// </summary>
     public class TWSkybox : TWModel
     {
-        // Empty faces until LoadTextures, so a skybox with neither a cubemap nor textures draws untextured.
+        // Empty faces until LoadTextures, so a skybox with neither a cubemap nor textures draws
+        // untextured.
         private Texture2D[] m_Textures = new Texture2D[6];
         private TextureCube m_Cubemap;
         private string m_CubemapPath = "";
