@@ -452,7 +452,7 @@ namespace SybeVan.Xna.ResourceMgr
                 }
 
                 // A Thread can run only once, so a finished loader is replaced.
-                if (m_LoadThread.ThreadState != ThreadState.Unstarted && !m_LoadThread.IsAlive)
+                if (m_LoadThread.ThreadState != ThreadState.Unstarted)
                 {
                     m_LoadThread = new Thread(new ThreadStart(_ThreadLoop));
                 }
