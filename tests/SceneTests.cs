@@ -179,6 +179,8 @@ namespace SybeVan.Tests
                 Assert.NotSame(l_ReadOk, l_CopyOk);
                 Assert.Same(l_Copy.MainFrame, l_CopyOk.Parent);
                 Assert.Equal("Options", l_Copy.Name);
+                Assert.Equal("OK", l_CopyOk.Text);
+                Assert.Equal(new Rectangle(10, 20, 30, 40), l_CopyOk.Position);
                 l_CopyOk.Children["icon"].Text = "changed";
                 Assert.Equal("", l_ReadOk.Children["icon"].Text);
 

@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Xml;
 
 namespace SybeVan.Xna.Descriptors
@@ -38,10 +39,24 @@ namespace SybeVan.Xna.Descriptors
             Params.Clear();
         }
 
+        /// <summary>
+        /// Copies every public field and settable property that this descriptor shares with p_Src.
+        /// The parameters go into this descriptor's own dictionary.
+        /// </summary>
         public virtual bool CopyFrom(TWBaseDescriptor p_Src)
         {
-            Name = p_Src.Name;
-            ClassName = p_Src.ClassName;
+            TWDictionary<string> l_Params = Params;
+            foreach (FieldInfo l_Field in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (l_Field.DeclaringType.IsInstanceOfType(p_Src))
+                    l_Field.SetValue(this, l_Field.GetValue(p_Src));
+            }
+            foreach (PropertyInfo l_Prop in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (l_Prop.CanRead && l_Prop.GetSetMethod() != null && l_Prop.DeclaringType.IsInstanceOfType(p_Src))
+                    l_Prop.SetValue(this, l_Prop.GetValue(p_Src, null), null);
+            }
+            Params = l_Params;
             Params.Clear();
             foreach (string l_Key in p_Src.Params.Keys)
             {
