@@ -70,7 +70,7 @@ namespace AssetPlayer
                 {
                     if (line.Trim() != "")
                     {
-                        string[] param = line.Split("|".ToCharArray());
+                        string[] param = line.Split('|');
 
                         if (param[0] == "UPDATEPOS")
                         {
@@ -159,10 +159,10 @@ namespace AssetPlayer
                         line = "";
                     }
                     line = line.Trim();
-                    int num2 = line.IndexOf('\0');
-                    if (num2 >= 0)
+                    int l_End = line.IndexOf('\0');
+                    if (l_End >= 0)
                     {
-                        line = line.Substring(0, num2);
+                        line = line.Substring(0, l_End);
                         line = line.Trim();
                     }
                 }
