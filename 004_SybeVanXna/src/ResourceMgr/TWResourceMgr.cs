@@ -5,7 +5,6 @@ using System.Xml;
 using System.Linq;
 using System.IO;
 using SybeVan.Xna.Descriptors.UI;
-using XNAssets = Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Content;

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using XNAssets = Microsoft.Xna.Framework.Content;
 
 namespace SybeVan.Xna.TW3D.Models
 {
