@@ -189,20 +189,20 @@ namespace SybeVan.Xna
                     LShoulder = state.Buttons.LeftShoulder == ButtonState.Pressed;
                     RShoulder = state.Buttons.RightShoulder == ButtonState.Pressed;
 
-                    X += (float)state.ThumbSticks.Left.X;
+                    X += state.ThumbSticks.Left.X;
                     // Y is accumulated with the stick Y negated (screen-down positive), but DY
                     // below keeps the stick's own sign.
-                    Y -= (float)state.ThumbSticks.Left.Y;
-                    AltX += (float)state.ThumbSticks.Right.X;
-                    AltY -= (float)state.ThumbSticks.Right.Y;
+                    Y -= state.ThumbSticks.Left.Y;
+                    AltX += state.ThumbSticks.Right.X;
+                    AltY -= state.ThumbSticks.Right.Y;
 
                     LStickBtn = state.Buttons.LeftStick == ButtonState.Pressed;
                     RStickBtn = state.Buttons.RightStick == ButtonState.Pressed;
 
-                    DX = (float)state.ThumbSticks.Left.X;
-                    DY = (float)state.ThumbSticks.Left.Y;
-                    DAltX = (float)state.ThumbSticks.Right.X;
-                    DAltY = (float)state.ThumbSticks.Right.Y;
+                    DX = state.ThumbSticks.Left.X;
+                    DY = state.ThumbSticks.Left.Y;
+                    DAltX = state.ThumbSticks.Right.X;
+                    DAltY = state.ThumbSticks.Right.Y;
 
                     PrevX = X;
                     PrevY = Y;
