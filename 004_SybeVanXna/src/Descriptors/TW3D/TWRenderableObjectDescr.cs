@@ -11,16 +11,6 @@ namespace SybeVan.Xna.Descriptors.TW3D
     {
         public Vector3 Position = Vector3.Zero;
 
-        public override bool CopyFrom(TWBaseDescriptor p_Src)
-        {
-            TWRenderableObjectDescr l_Src = p_Src as TWRenderableObjectDescr;
-            if (l_Src != null)
-            {
-                Position = l_Src.Position;
-            }
-            return base.CopyFrom(p_Src);
-        }
-
         public override bool SaveToNode(XmlElement p_Node)
         {
             p_Node.SetAttribute("position", "(" + Position.X + ";" + Position.Y + ";" + Position.Z + ")");
